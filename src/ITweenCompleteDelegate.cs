@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback with no arguments, raised when a tween completes.
+/// </summary>
+public delegate void ITweenCompleteDelegate();

@@ -1,0 +1,68 @@
+/// <summary>
+/// Goal completed by a single level-up; completion is driven by the PlayerProgress onLevelUp event.
+/// </summary>
+public class LevelUpGoal : Goal
+{
+	public override string Description {
+		get { return "Earn enough style points to level up."; }
+	}
+
+	public override void Subscribe()
+	{
+		AppModel.Instance.PlayerProgress.onLevelUp += TestLevelUpGoalForComplete;
+	}
+
+	public override void Unsubscribe()
+	{
+		AppModel.Instance.PlayerProgress.onLevelUp -= TestLevelUpGoalForComplete;
+	}
+	
+	public void TestLevelUpGoalForComplete()
+	{
+		TestForComplete(1);
+	}
+
+	public override bool PreconditionsMetForCreation()
+	{
+		if (!base.PreconditionsMetForCreation())
+		{
+			return false;
+		}
+		// Once Level reaches the length of ExpToLevelUp there is no next level to earn, so the
+		// goal is never offered.
+		if(AppModel.Instance.PlayerProgress.Level >= AppModel.Instance.GameBalance.ExpToLevelUp.Length)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public override bool PreconditionsMetForRandomization()
+	{
+		PlayerProgress progress = AppModel.Instance.PlayerProgress;
+		GameBalance balance = AppModel.Instance.GameBalance;
+		if(progress.Level >= balance.ExpToLevelUp.Length)
+		{
+			return false;
+		}
+		
+		int expToLevelUp         = balance.ExpToLevelUp[progress.Level];
+		int expToLastLevelUp     = balance.ExpToLevelUp[progress.Level - 1];
+		// Share of the current level's span still unearned, from 1.0 just after levelling down to
+		// 0.0 at the threshold.
+		double fractionLeftToEarn = (double)(expToLevelUp - progress.Experience) / (double)(expToLevelUp - expToLastLevelUp);
+		
+		// A threshold of 1.0 or more could only pass at the very start of a level, so it is reset
+		// to 0.0, which always passes.
+		if (_fractionCompletedRequiredForRandomization >= 1.0)
+		{
+			_fractionCompletedRequiredForRandomization = 0.0;
+		}
+		return fractionLeftToEarn >= _fractionCompletedRequiredForRandomization;
+	}
+
+	public override void SetupRandomElements()
+	{
+		Quantity = 1;
+	}
+}

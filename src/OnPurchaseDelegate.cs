@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the store product id of the purchase.
+/// </summary>
+public delegate void OnPurchaseDelegate(string storeProductId);

@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives a string message.
+/// </summary>
+public delegate void OnTapjoyDelegate(string message);

@@ -1,0 +1,9 @@
+/// <summary>
+/// NoScale is zero and therefore the default.
+/// </summary>
+public enum PreviewScaleTypeEnum
+{
+    NoScale,
+    GlobalTextureScale,
+    ScaleToFit
+}

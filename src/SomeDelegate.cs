@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Parameterless callback type.
+/// </summary>
+public delegate void SomeDelegate();
