@@ -315,7 +315,7 @@ public class AppController : IAppController
 		Application.OpenURL("mailto:support@studio.example?subject=Fashion Star Boutique support&body=" + bodyMsg);
 	}
 
-	public void GamesBySMGOpenLink()
+	public void GamesByCALVAVEXOpenLink()
 	{
 		Application.OpenURL("http://www.studio.example/games/");
 	}

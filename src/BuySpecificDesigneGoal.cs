@@ -21,7 +21,7 @@ public class BuySpecificDesigneGoal : Goal
         if (!base.PreconditionsMetForCreation())
             return false;
 
-        var model = AppModel.Instance.ClothesModelManager.GetModelByName(_secondaryTags, autoCreate: false);
+        var model = AppModel.Instance.ClothesModelManager.GetModelByName(_secondaryTags, autocreate: false);
 
         // The design must exist, be unlocked, be priced, and not be active (owned) yet.
         if (model == null || model.Active || !model.Unlocked || !model.IsPriced())

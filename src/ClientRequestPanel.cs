@@ -43,4 +43,3 @@ public class ClientRequestPanel : ClientRequestPanelBase {
         }
     }
 }
-public delegate bool ClientRequestPanelDestroyDelegate(ClientRequestPanel panel);

@@ -210,7 +210,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 		}
 		
 		CustomSprite confirmScreenModelPreviewSprite = confirmScreenModelPreview.GetComponent<CustomSprite>();
-		confirmScreenModelPreviewSprite.Size = TextureTools.GetSizeInBounds(previewTexture.GetSize() * GlobalVars.GlobalTextureScale, confirmScreenModelPreviewSprite.Size, autoRescale : true);
+		confirmScreenModelPreviewSprite.Size = TextureTools.GetSizeInBounds(previewTexture.GetSize() * GlobalVars.GlobalTextureScale, confirmScreenModelPreviewSprite.Size, scaleUp : true);
 		confirmScreenModelPreviewSprite.renderer.material.mainTexture = previewTexture;
 	}
 	

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Fashion;
-using ModelView;
 using UnityEngine;
 
 /// <summary>

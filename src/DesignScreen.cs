@@ -416,7 +416,7 @@ public class DesignScreen : GenericScreen
 	        ClothesModelType type = clothesModel.ModelType;
 	        for (int i = 0; i < _dressSprites.Count; i++)
 	        {
-		        _dressSprites[i].Size = new Vector2(type.OffsetWidth, type.OffsetHeight);
+		        _dressSprites[i].Size = new Vector2((float)type.OffsetWidth, (float)type.OffsetHeight);
 	        }
             if (_silhouetteTexture == null)
             {
@@ -516,7 +516,7 @@ public class DesignScreen : GenericScreen
 
 			_dressSprites[i].renderer.sharedMaterial.mainTexture = _finalDressTextures[i];
 
-		    if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Material && i == dw.GetCurrentLayerIndex())
+		    if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Layer && i == dw.GetCurrentLayerIndex())
 		    {
                 LayerFitting(layer);
 		    }
@@ -775,7 +775,7 @@ public class DesignScreen : GenericScreen
         {
             App.UI.ScreensManager.BackScreen(false);
         }
-        else if (dw.GetWizardType() == DesignWizardType.Client)
+        else if (dw.GetWizardType() == DesignWizardType.ClientRequest)
         {
 	        setCleared(true);
 			App.Controller.AudioController.PlaySound(SoundCode.RequestResoluition);
@@ -788,7 +788,7 @@ public class DesignScreen : GenericScreen
     {
         IDesignWizard dw = App.Controller.DesignWizard;
 	    int layerIndex = dw.GetCurrentLayerIndex();
-	    if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Material)
+	    if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Layer)
 	    {
 		    LayerData layer = dw.GetLayerByIndex(layerIndex);
 			layer.textureScaling = _textureDragSprite.renderer.sharedMaterial.mainTextureScale;
@@ -1164,7 +1164,7 @@ public class DesignScreen : GenericScreen
 	private void DressMaterialOrDecoration()
 	{
         IDesignWizard dw = App.Controller.DesignWizard;
-        if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Material)
+        if (dw.GetCurrentWizardSelection() == WizardCurrentSelection.Layer)
 		{
 			DressMaterial();
 		}

@@ -106,7 +106,7 @@ public class DialogueManager
                 {
                     // An array of strings is joined with ",\n" between entries, e.g.
                     // ["Hi","there"] becomes "Hi,\nthere"; a single entry is used as is.
-                    List<String> textArray = ((List<Object>)dialoguesData["text"]).Cast<String>().ToList();
+                    List<String> textArray = ((List<object>)dialoguesData["text"]).Cast<String>().ToList();
 
                     bool isMultiLine = (textArray.Count > 1);
                     string completeText = String.Empty;

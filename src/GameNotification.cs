@@ -1,5 +1,4 @@
 using System;
-using Helper;
 using LitJson;
 using UnityEngine;
 using Fashion;

@@ -10,6 +10,7 @@ public class GlobalVars {
     public static int menusSlideKoef = 3;
 	public static int itemWidthWithGap = 670;
     public static int itemWidth = 400;
+    public const int SLIDER_MENU_ITEM_COUNT = 2;
     public static float sencivityKoef = 2.5f;
     
     public static string[] menusNames = new string[] { "MainMenuScreen", "StudioScreen", "BoutiqueScreen" };

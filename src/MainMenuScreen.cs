@@ -1,5 +1,4 @@
 using UnityEngine;
-using Selnoren;
 
 /// <summary>
 /// Home menu in the slide menu. It fades with the slider's offset and opens portfolio or market

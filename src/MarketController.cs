@@ -38,7 +38,7 @@ public class MarketController
   {
     Popup.ShowWarning( "Hooray!", "All your purchases have been restored!", string.Empty );
     
-    string state = AppModel.Instance.Serialize();
+    AppModel.Instance.Serialize();
   }
   
   
@@ -64,7 +64,7 @@ public class MarketController
 
     _isPurchasing = false;
     
-    string state = AppModel.Instance.Serialize();
+    AppModel.Instance.Serialize();
   }
 
   private void InAppPurchaseController_PurchaseRefunded(string storeProductId)
@@ -88,7 +88,7 @@ public class MarketController
     
     _isPurchasing = false;
     
-    string state = AppModel.Instance.Serialize();
+    AppModel.Instance.Serialize();
   }
 
   private  void InAppPurchaseController_PurchaseCanceled(string storeProductId)

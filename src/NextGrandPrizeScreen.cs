@@ -1,5 +1,4 @@
 using System;
-using Helper;
 using UnityEngine;
 
 public class NextGrandPrizeScreen : GenericScreen

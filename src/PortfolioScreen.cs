@@ -1,5 +1,4 @@
 using Fashion;
-using Helper;
 using UnityEngine;
 
 /// <summary>

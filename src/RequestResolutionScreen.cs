@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Fashion;
-using Helper;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityHelpers;
 using Object = UnityEngine.Object;
 
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public delegate void ScratchButtonDelegate(ScratchButton button);
-
 /// <summary>
 /// A scratch card whose mask is erased by blitting a brush into a render texture; it counts as
 /// revealed once every control point has been touched.

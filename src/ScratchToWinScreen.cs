@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ex2D.Detail;
-using Helper;
 using UnityEngine;
 
 /// <summary>

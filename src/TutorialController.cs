@@ -102,7 +102,7 @@ public class TutorialController : MonoBehaviour
 			_tutorialView.Show(_currentStep.Message, _currentStep.FinishCondition == Tutorial.FinishConditionType.ScreenTap, _currentStep.SwipeDirection);
 		}
 		
-		if(_currentStep.HighlightButtonTag != ButtonTag.None)
+		if(_currentStep.HighlightButtonTag != ButtonTag.Untagged)
 		{
 			_tutorialView.SetButtonToHighlight(Button.GetButtonByTag(_currentStep.HighlightButtonTag));
 		}

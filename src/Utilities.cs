@@ -3,8 +3,6 @@ using UnityEngine;
 
 using System;
 
-using App.UI;
-
 public class Utilities : MonoBehaviour
 {
     [SerializeField]
@@ -259,7 +257,7 @@ public class Utilities : MonoBehaviour
             gs.OnPreFocus();
         }
         yield return new WaitForSeconds(delay);
-        MainGuiManager.OnChangeScreen(gs);
+        App.UI.MainGuiManager.OnChangeScreen(gs);
     }
     
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Helper;
 
 namespace Fashion{
 	/// <summary>
@@ -317,7 +316,7 @@ namespace Fashion{
             // is added and linked back to this package.
             foreach (string itemName in itemNames)
             {
-                ClothesModel clothesModel = AppModel.Instance.ClothesModelManager.GetModelByName(itemName, autoCreate: false);
+                ClothesModel clothesModel = AppModel.Instance.ClothesModelManager.GetModelByName(itemName, autocreate: false);
                 if (clothesModel != null)
                 {
                     package.AddClothesModel(clothesModel);
@@ -331,7 +330,7 @@ namespace Fashion{
                     material.Package = package;
                 }
           
-                var decoration = AppModel.Instance.DecorationsManager.GetDecorationByName(itemName, autoCreate: false);
+                var decoration = AppModel.Instance.DecorationsManager.GetDecorationByName(itemName, autocreate: false);
                 if (decoration != null)
                 {
                     package.AddDecorations(decoration);

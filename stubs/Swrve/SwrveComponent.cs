@@ -1,0 +1,69 @@
+// Stand-in for the Swrve analytics SDK component: no network, so events go nowhere and nothing is
+// loaded or saved; the A/B user resources answer at once with an empty list.
+using System;
+using UnityEngine;
+
+public class SwrveComponent : MonoBehaviour
+{
+    public int gameId;
+    public string apiKey;
+    public string eventsServer;
+    public string abTestServer;
+
+    public event Action ABUserResourcesRecived;
+
+    public string AbTestId { get; private set; }
+    public string AbTestResult { get; private set; }
+    public string AbUserResourcesResult { get; private set; }
+
+    public void ApplySettings()
+    {
+    }
+
+    public void Swrve_LoadData(string path)
+    {
+    }
+
+    public void Swrve_SaveData(string path)
+    {
+    }
+
+    public void Swrve_AddSessionStart()
+    {
+    }
+
+    public void Swrve_AddSessionEnd()
+    {
+    }
+
+    public void Swrve_AddNamedEvent(string name, string json)
+    {
+    }
+
+    public void Swrve_AddUserUpdateEvent(string json)
+    {
+    }
+
+    public void Swrve_AddPurchaseItemEvent(string item, string currency, int cost, int quantity)
+    {
+    }
+
+    public void Swrve_AddBuyInEvent(string paymentProvider, string rewardCurrency, int rewardAmount, double localCost, string localCurrency)
+    {
+    }
+
+    public void Swrve_AddCurrencyGivenEvent(string givenCurrency, double amount)
+    {
+    }
+
+    public void Swrve_PostEvents(string userId, int appVersion)
+    {
+    }
+
+    public void Swrve_GetABUserResources(string userId)
+    {
+        AbUserResourcesResult = "[]";
+        if (ABUserResourcesRecived != null)
+            ABUserResourcesRecived();
+    }
+}

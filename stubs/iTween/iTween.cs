@@ -1,0 +1,132 @@
+// Stand-in for the iTween library: MoveTo, ScaleTo and ValueTo add a tween component to the target
+// that, after "delay" seconds, moves it ("x"/"y"/"z", world space unless "islocal"), scales it
+// ("x"/"y"/"z") or counts "from" to "to" (sent each frame as the "onupdate" message) over "time"
+// seconds of game time, then sends "oncomplete" (with "oncompleteparams") to "oncompletetarget" or
+// the target. Every ease type runs linearly.
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class iTween : MonoBehaviour
+{
+    public enum EaseType
+    {
+        linear,
+        easeInSine,
+        easeOutSine
+    }
+
+    private Hashtable _args;
+    private string _kind;
+    private float _time;
+    private float _delay;
+    private float _elapsed;
+    private bool _begun;
+    private Vector3 _from;
+    private Vector3 _to;
+
+    // Keys are matched without regard to case, as iTween does ("easeType" and "easetype").
+    public static Hashtable Hash(params object[] args)
+    {
+        var hash = new Hashtable();
+        for (int i = 0; i + 1 < args.Length; i += 2)
+            hash[((string)args[i]).ToLowerInvariant()] = args[i + 1];
+        return hash;
+    }
+
+    public static void MoveTo(GameObject target, Hashtable args)
+    {
+        Launch(target, args, "move");
+    }
+
+    public static void ScaleTo(GameObject target, Hashtable args)
+    {
+        Launch(target, args, "scale");
+    }
+
+    public static void ValueTo(GameObject target, Hashtable args)
+    {
+        Launch(target, args, "value");
+    }
+
+    // Stopped tweens send no oncomplete.
+    public static void Stop(GameObject target)
+    {
+        foreach (iTween tween in target.GetComponents<iTween>())
+            Destroy(tween);
+    }
+
+    public static int Count(GameObject target)
+    {
+        return target.GetComponents<iTween>().Length;
+    }
+
+    private static void Launch(GameObject target, Hashtable args, string kind)
+    {
+        iTween tween = target.AddComponent<iTween>();
+        tween._args = args;
+        tween._kind = kind;
+        tween._time = args.Contains("time") ? Convert.ToSingle(args["time"]) : 1f;
+        tween._delay = args.Contains("delay") ? Convert.ToSingle(args["delay"]) : 0f;
+    }
+
+    private bool IsLocal
+    {
+        get { return _args.Contains("islocal") && (bool)_args["islocal"]; }
+    }
+
+    private void Update()
+    {
+        _elapsed += Time.deltaTime;
+        if (_elapsed < _delay)
+            return;
+        if (!_begun)
+            Begin();
+        float t = _time > 0f ? Mathf.Clamp01((_elapsed - _delay) / _time) : 1f;
+        Vector3 v = _from + (_to - _from) * t;
+        if (_kind == "value")
+            Send("onupdate", "onupdatetarget", v.x);
+        else if (_kind == "scale")
+            transform.localScale = v;
+        else if (IsLocal)
+            transform.localPosition = v;
+        else
+            transform.position = v;
+        if (t >= 1f)
+        {
+            Destroy(this);
+            Send("oncomplete", "oncompletetarget", _args["oncompleteparams"]);
+        }
+    }
+
+    // The start values are taken when the delay ends, so earlier tweens on the target are done.
+    private void Begin()
+    {
+        _begun = true;
+        if (_kind == "value")
+        {
+            _from = new Vector3(Convert.ToSingle(_args["from"]), 0f, 0f);
+            _to = new Vector3(Convert.ToSingle(_args["to"]), 0f, 0f);
+            return;
+        }
+        _from = _kind == "scale" ? transform.localScale : IsLocal ? transform.localPosition : transform.position;
+        _to = _from;
+        if (_args.Contains("x"))
+            _to.x = Convert.ToSingle(_args["x"]);
+        if (_args.Contains("y"))
+            _to.y = Convert.ToSingle(_args["y"]);
+        if (_args.Contains("z"))
+            _to.z = Convert.ToSingle(_args["z"]);
+    }
+
+    private void Send(string messageKey, string targetKey, object value)
+    {
+        if (!_args.Contains(messageKey))
+            return;
+        GameObject target = _args.Contains(targetKey) ? (GameObject)_args[targetKey] : gameObject;
+        if (value != null)
+            target.SendMessage((string)_args[messageKey], value, SendMessageOptions.DontRequireReceiver);
+        else
+            target.SendMessage((string)_args[messageKey], SendMessageOptions.DontRequireReceiver);
+    }
+}
