@@ -1,5 +1,6 @@
 // Stand-in for the Chartboost Android plugin: no network, so no interstitial is shown and none of
 // the manager's events is ever raised.
+#pragma warning disable 0067 // the events are never raised here
 using System;
 
 public static class ChartBoostAndroid

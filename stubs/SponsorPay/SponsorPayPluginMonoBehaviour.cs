@@ -1,5 +1,6 @@
 // Stand-in for the SponsorPay offer-wall plugin: no network, so the offer wall does not open and
 // no coins are ever received (OnDeltaOfCoinsReceived is never raised).
+#pragma warning disable 0067 // the events are never raised here
 using UnityEngine;
 
 namespace SponsorPay

@@ -1,5 +1,6 @@
 // Stand-in for the W3i (NativeX) Android plugin: no network, so nothing is shown, no balance is
 // ever transferred and none of the handler's events is raised.
+#pragma warning disable 0067 // the events are never raised here
 using System;
 using System.Collections.Generic;
 
