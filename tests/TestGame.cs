@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -20,6 +21,73 @@ public static class TestGame
         public float intervalProgress { get; set; }
         public void IncrementInterval() { }
         public void Reset() { }
+    }
+
+    /// <summary>
+    /// Stands in for what only the Main scene holds: the HUD and the screen stack. It counts the
+    /// HUD refreshes and records the screens asked for.
+    /// </summary>
+    public class SceneUI : IAppUI, IMainGuiManager, IScreensManager
+    {
+        public int Updates;
+        public readonly List<string> ScreensAsked = new List<string>();
+
+        public IScreensManager ScreensManager { get { return this; } }
+        public IMainGuiManager MainGuiManager { get { return this; } }
+        public ISlideMenu SlideMenu { get { return null; } }
+        public BackgroundButton BackgroundButton { get { return null; } }
+        public LevelUpBottomPanel LevelUpPanel { get; set; }
+        public void ShowHint() { }
+        public bool IsHintOnScreen { get { return false; } }
+
+        public event Action ClientProfileButtonClicked { add { } remove { } }
+        public void UpdateGUI() { Updates++; }
+        public void ShowScreenByIndex(int index) { }
+        public void OnChangeScreen(GenericScreen objectSlideTo) { }
+        public bool IsActive { get; set; }
+        public void UpdateGUIVisibility(bool showBack, bool showHint, bool showGoods, bool showExp, string title) { }
+        public void SetRemainingScratchTime(double secondsLeft) { }
+        public void PlayTimerAnimation(bool play) { }
+        public bool IsClientProfileButtonVisible { get; set; }
+        public void ShowTimer() { }
+        public void HideTimer() { }
+        public Vector2 CashPosition { get { return Vector2.zero; } }
+        public Vector2 GcPosition { get { return Vector2.zero; } }
+        public Vector2 SpPosition { get { return Vector2.zero; } }
+
+        public event Action<GenericScreenBase> ScreenFocused { add { } remove { } }
+        public event Action<GenericScreen> onScreenUnfocused { add { } remove { } }
+        public bool IsBetweenScreens { get { return false; } }
+        public GameObject PopupScreen { get { return null; } }
+        public bool IsSwipeAllowed { get { return false; } }
+        public GenericScreen CreateScreen(string screenId) { ScreensAsked.Add(screenId); return null; }
+        public GenericScreen GetCurrentScreen() { return null; }
+        public GenericScreen GetScreenByIndex(int index, bool fromEnd = false) { return null; }
+        public void DestroyPreviousScreens(int count = 1) { }
+        public void BackScreen(bool isCanceled = false) { }
+        public GenericScreenBase CreateScreenPopup(string screenId) { ScreensAsked.Add(screenId); return null; }
+        public void DestroyScreenPopup() { }
+        public void HideContentScreenToLeftAndDestroy() { }
+        public bool IsScreensInStack() { return false; }
+    }
+
+    /// <summary>
+    /// Loads the content, then gives App the game's own AppController, started as App.Awake starts
+    /// it, and the scene stand-in above as its UI.
+    /// </summary>
+    public static SceneUI LoadWithApp()
+    {
+        Load();
+        AppModel.Instance.StartSession();
+        AppController controller = new AppController(
+            new GameObject("ScratchToWin").AddComponent<ScratchToWinController>(),
+            new GameObject("OfferWall").AddComponent<OfferWallController>());
+        SceneUI ui = new SceneUI();
+        typeof(App).GetProperty("Controller").SetValue(null, controller);
+        typeof(App).GetProperty("UI").SetValue(null, ui);
+        controller.SwrveController.Start(new GameObject("Swrve").AddComponent<SwrveComponent>());
+        controller.FlurryController.StartSession();
+        return ui;
     }
 
     public static AppModel Load(bool freshData = true)
@@ -61,6 +129,14 @@ public static class TestGame
         }
         go.SetActive(true);
         return component;
+    }
+
+    /// <summary>Presses the OK button of the popup on top, as the player would.</summary>
+    public static void PressOk()
+    {
+        Popup popup = (Popup)BasicPopup.CurrentPopup;
+        typeof(Popup).GetMethod("Press", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(popup, new object[] { Get<Action>(popup, "_okAction") });
     }
 
     public static void Set(object target, string field, object value)
