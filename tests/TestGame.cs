@@ -77,6 +77,14 @@ public static class TestGame
     /// </summary>
     public static SceneUI LoadWithApp()
     {
+        // The controllers of earlier tests leave the static billing events, and paid products stay
+        // paid: both are dropped first.
+        foreach (string e in new[] { "PurchaseSucceeded", "PurchaseFailed", "PurchaseCanceled", "PurchaseRefunded",
+            "RestorePurchasesSucceed", "RestorePurchasesFailed" })
+        {
+            Set(typeof(InAppPurchaseController), e, null);
+        }
+        Get<HashSet<string>>(typeof(BillingStore), "_paid").Clear();
         Load();
         AppModel.Instance.StartSession();
         AppController controller = new AppController(
@@ -93,6 +101,7 @@ public static class TestGame
     public static AppModel Load(bool freshData = true)
     {
         EngineLoop.Reset();
+        typeof(BasicPopup).GetProperty("CurrentPopup").SetValue(null, null);
         if (freshData)
         {
             string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));

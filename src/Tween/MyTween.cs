@@ -56,7 +56,8 @@ namespace Tween
         {
             Action<float> move = value =>
             {
-                Vector3 position = from + (to - from) * value;
+                // The end is set as given: from + (to - from) * 1 can miss it by a rounding.
+                Vector3 position = value == 1f ? to : from + (to - from) * value;
                 if (local)
                 {
                     target.localPosition = position;

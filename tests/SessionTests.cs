@@ -1,0 +1,386 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Fashion;
+using Tutorial;
+using UnityEngine;
+using Xunit;
+
+public class SessionTests
+{
+    private const BindingFlags Private = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
+
+    // Calls a private method or engine message (App.Awake needs the Main scene, so App is never awoken).
+    private static object Send(object target, string message, params object[] args)
+    {
+        Type type = target as Type ?? target.GetType();
+        return type.GetMethod(message, Private).Invoke(target is Type ? null : target, args);
+    }
+
+    private static App NewApp()
+    {
+        // The Main scene's Utilities, whose NetTool the Swrve session end reads.
+        TestGame.Create<Utilities>("_netTool", Inactive<NetTool>());
+        EngineLoop.RunFrame();
+        GameObject go = new GameObject("App");
+        go.SetActive(false);
+        return go.AddComponent<App>();
+    }
+
+    private static T Inactive<T>() where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        return go.AddComponent<T>();
+    }
+
+    private static string Console_(Action action)
+    {
+        TextWriter old = Console.Out;
+        StringWriter captured = new StringWriter();
+        Console.SetOut(captured);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(old);
+        }
+        return captured.ToString();
+    }
+
+    private static Dictionary<string, object> ReadSave()
+    {
+        return (Dictionary<string, object>)PlistCS.Plist.readPlist(DiskTools.SaveDataPath);
+    }
+
+    [Fact]
+    public void J2_PauseEndsTheSessionAndSavesResumeRestoresTheStateAndQuitSaves()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        App app = NewApp();
+        TimeSpan before = model.IngameTime;
+        Thread.Sleep(20);
+
+        Send(app, "OnApplicationPause", true);
+        Assert.True(model.IngameTime - before >= TimeSpan.FromMilliseconds(20));
+        Assert.Equal(model.IngameTime.ToString(), ReadSave()["ingameTime"]);
+        Dictionary<string, object> state = (Dictionary<string, object>)PlistCS.Plist.readPlist(DiskTools.AppStatePath);
+        Assert.True(((Dictionary<string, object>)state["TapJoy"]).ContainsKey("LaunchedOfferWall"));
+
+        Send(app, "OnApplicationPause", false);
+        Assert.False(File.Exists(DiskTools.AppStatePath));
+        Assert.False(App.Controller.Deserialize());
+
+        IEnumerator quit = (IEnumerator)Send(app, "QuitCoroutine");
+        Assert.True(quit.MoveNext());
+        Assert.IsType<WaitForSeconds>(quit.Current);
+        Assert.False(Application.quitRequested);
+        Assert.False(quit.MoveNext());
+        Assert.True(Application.quitRequested);
+        File.Delete(DiskTools.SaveDataPath);
+        Send(app, "OnApplicationQuit");
+        Assert.True(File.Exists(DiskTools.SaveDataPath));
+        Assert.Equal(0, Debug.ExceptionCount + Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void J3_SaveWritesEveryPartOfTheModelUnderItsKey()
+    {
+        AppModel model = TestGame.Load();
+        model.Serialize();
+        Dictionary<string, object> save = ReadSave();
+        Assert.Equal(new[] { "formatVersion", "appVersion", "sessionsCount", "firstLaunchTime", "ingameTime",
+            "playerProgress", "models", "materials", "decorations", "packages", "portfolio", "archive", "boutique",
+            "clients", "tutorial", "audio", "scratch", "goals", "statistics" }, save.Keys);
+        Assert.Equal(1400, save["appVersion"]);
+        Assert.Equal(model.SessionsCount, save["sessionsCount"]);
+        Assert.Equal(1000, ((Dictionary<string, object>)save["playerProgress"])["cash"]);
+
+        // A failed write is only logged.
+        File.Delete(DiskTools.SaveDataPath);
+        Directory.CreateDirectory(DiskTools.SaveDataPath);
+        model.Serialize();
+        Assert.Equal(1, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void J4_LoadRestoresTheSaveSkipsUnknownClientsAndFlagsACorruptFile()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        Assert.False(model.Deserialize());
+        model.PlayerProgress.AddCash(234);
+        model.Serialize();
+        int sessions = model.SessionsCount;
+        Dictionary<string, object> save = ReadSave();
+        List<object> clients = (List<object>)((Dictionary<string, object>)save["clients"])["clients"];
+        foreach (Dictionary<string, object> client in clients)
+        {
+            client["Met"] = true;
+        }
+        ((Dictionary<string, object>)clients.Find(c => (string)((Dictionary<string, object>)c)["Identifier"] == "client_mia_01"))["Identifier"] = "client_gone";
+        PlistCS.Plist.writeXml(save, DiskTools.SaveDataPath);
+
+        TestGame.Load(freshData: false);
+        Assert.Equal(0, Debug.ExceptionCount);
+        Assert.False(model.SerializationError);
+        Assert.Equal(1234, model.PlayerProgress.Cash);
+        Assert.Equal(sessions + 1, model.SessionsCount);
+        Assert.Equal(new[] { true, false, true }, model.ClientsManager.GetClients().Select(c => c.Met));
+
+        string text = File.ReadAllText(DiskTools.SaveDataPath);
+        File.WriteAllText(DiskTools.SaveDataPath, text.Substring(0, text.Length / 2));
+        try
+        {
+            TestGame.Load(freshData: false);
+            Assert.True(model.SerializationError);
+            Assert.Equal(1, Debug.ExceptionCount);
+            Assert.Equal(sessions + 1, model.SessionsCount);
+        }
+        finally
+        {
+            TestGame.Set(model, "<SerializationError>k__BackingField", false);
+        }
+    }
+
+    [Fact]
+    public void J5_DropSavesAndQuitDeletesTheSavesAndDoesNotWriteThemBack()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        App app = NewApp();
+        model.Serialize();
+        App.Controller.Serialize();
+        File.WriteAllText(DiskTools.GeneratedContentDirectory + "design.png", "x");
+        try
+        {
+            App.DropSavesAndQuit();
+            Assert.True(Application.quitRequested);
+            Assert.False(File.Exists(DiskTools.SaveDataPath));
+            Assert.False(File.Exists(DiskTools.AppStatePath));
+            Assert.False(Directory.Exists(DiskTools.GeneratedContentDirectory));
+            Send(app, "OnApplicationQuit");
+            Assert.False(File.Exists(DiskTools.SaveDataPath));
+        }
+        finally
+        {
+            TestGame.Set(typeof(App), "_dontSaveAppModelOnQuit", false);
+        }
+        Assert.Equal(0, Debug.ErrorCount);
+
+        // The folder is gone already: only logged.
+        model.DropSaves();
+        Assert.Equal(1, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void J33_SoundSettingIsSavedAndSilencesPlayAndOptionLinksOpenTheirAddresses()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        model.AudioManager.IsOn = false;
+        model.Serialize();
+        TestGame.Load(freshData: false);
+        Assert.False(model.AudioManager.IsOn);
+        Assert.Equal(0f, AudioListener.volume);
+        TestGame.Create<ResourceHolder>("_sounds", new[] { new AudioClip() });
+
+        AudioController audio = new AudioController();
+        AudioSource source = TestGame.Get<List<AudioSource>>(audio, "_audioSourcePool")[0];
+        audio.PlaySound(SoundCode.StartupApplication);
+        Assert.Null(source.clip);
+        model.AudioManager.IsOn = true;
+        audio.PlaySound(SoundCode.StartupApplication);
+        Assert.NotNull(source.clip);
+
+        string opened = Console_(() =>
+        {
+            App.Controller.RateApplication();
+            App.Controller.SendToSupport();
+            App.Controller.GamesByCALVAVEXOpenLink();
+        });
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", opened);
+        Assert.Contains("OpenURL: mailto:support@studio.example?", opened);
+        Assert.Contains("App Version : 1400", opened);
+        Assert.Contains("OpenURL: http://www.studio.example/games/", opened);
+    }
+
+    [Fact]
+    public void J34_EachScreenHintNamesItsHelpPagesAndAnUnknownNameThrows()
+    {
+        HintManager hints = TestGame.Load().HintManager;
+        Assert.Equal(new[] { "help_studio_1.png", "help_studio_2.png" }, hints.GetHintByName(HintManager.HintType.Studio.ToString().ToLower()));
+        Assert.Single(hints.GetHintByName(HintManager.HintType.Boutique.ToString().ToLower()));
+        Assert.Single(hints.GetHintByName(HintManager.HintType.Design.ToString().ToLower()));
+        Assert.Throws<KeyNotFoundException>(() => hints.GetHintByName("market"));
+    }
+
+    [Fact]
+    public void J35_TutorialResumesAfterItsLastCheckpointAndSkipFinishesIt()
+    {
+        AppModel model = TestGame.Load();
+        for (int i = 0; i < 21; i++)
+        {
+            Assert.True(model.Tutorial.AdvanceStep());
+        }
+        Assert.Equal("Go back to the Studio.", model.Tutorial.CurrentStep.Message);
+        model.Serialize();
+
+        TestGame.Load(freshData: false);
+        Tutorial.Model tutorial = model.Tutorial;
+        Assert.False(tutorial.IsFinished);
+        Assert.Equal("StudioScreen", tutorial.CurrentStep.FinishScreenId);
+        Assert.StartsWith("Please swipe to the StudioScreen", tutorial.CurrentStep.Message);
+        tutorial.AdvanceStep();
+        Assert.StartsWith("The client is very happy", tutorial.CurrentStep.Message);
+
+        bool skipped = false;
+        tutorial.OnTutorialSkiped += () => skipped = true;
+        tutorial.Skip();
+        Assert.True(skipped && tutorial.IsFinished);
+        Assert.False(tutorial.AdvanceStep());
+    }
+
+    [Fact]
+    public void TutorialResetsOnABadCheckpointFinishesAtTheEndAndHandsOutTipsOnce()
+    {
+        TestGame.Load();
+        string first = new Tutorial.Model().CurrentStep.Message;
+        Func<int, Tutorial.Model> saved = checkPoint => new Tutorial.Model(new Dictionary<string, object>
+        {
+            { "activatedTipKeyList", new List<object> { (int)TipKeyType.LevelUp } },
+            { "isFinished", false },
+            { "lastCheckPoint", checkPoint }
+        });
+
+        Assert.Equal(first, saved(4).CurrentStep.Message);
+        Assert.Equal(1, Debug.ErrorCount);
+        Assert.Equal(first, saved(99).CurrentStep.Message);
+        Assert.Equal(0, saved(99).Serialize()["lastCheckPoint"]);
+        Assert.True(saved(36).IsFinished);
+
+        Tutorial.Model model = saved(0);
+        Tip tip;
+        Assert.False(model.ActivateTip(TipKeyType.LevelUp, out tip));
+        Assert.True(model.ActivateTip(TipKeyType.FirstScratch, out tip));
+        Assert.Equal(2, tip.Messages.Count);
+        Assert.False(model.ActivateTip(TipKeyType.FirstScratch, out tip));
+        Assert.Equal(new List<object> { (int)TipKeyType.LevelUp, (int)TipKeyType.FirstScratch }, model.Serialize()["activatedTipKeyList"]);
+
+        bool completed = false;
+        model.OnTutorialCompleted += () => completed = true;
+        while (model.AdvanceStep())
+        {
+        }
+        Assert.True(completed && model.IsFinished);
+        Assert.Equal(36, model.Serialize()["lastCheckPoint"]);
+    }
+
+    [Fact]
+    public void J36_PayersSeeOnlyTheAnnouncementAndBannersWaitForLevelThreeAndNoPurchase()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        AdsController ads = App.Controller.AdsController;
+        string shown = Console_(ads.StartupApplication);
+        Assert.Contains("activated on Startup", shown);
+        Assert.Contains("activated on Announcement", shown);
+
+        IList<ClothesRack> racks = model.Boutique.currentFloor.clothesRacks;
+        for (int i = 0; i < racks.Count; i++)
+        {
+            Assert.DoesNotContain("on RacksFull", Console_(ads.StockRack));
+            racks[i].SaleProcess = new SaleProcessModel();
+        }
+        Assert.Contains("on RacksFull", Console_(ads.StockRack));
+
+        model.PlayerProgress.StartPurchases();
+        shown = Console_(() => { ads.StartupApplication(); ads.StockRack(); });
+        Assert.DoesNotContain("on Startup", shown);
+        Assert.DoesNotContain("on RacksFull", shown);
+        Assert.Contains("activated on Announcement", shown);
+
+        MobClixController banners = new MobClixController(App.UI.ScreensManager);
+        ListMaterialScreen materials = Inactive<ListMaterialScreen>();
+        Send(banners, "ScreensManager_ScreenFocused", materials);
+        Assert.False(banners.IsBannerVisble);
+        model.PlayerProgress.Deserialize(new Dictionary<string, object> { { "level", 3 } });
+        Send(banners, "ScreensManager_ScreenFocused", materials);
+        Assert.True(banners.IsBannerVisble);
+        Send(banners, "ScreensManager_ScreenFocused", Inactive<StudioScreen>());
+        Assert.False(banners.IsBannerVisble);
+        model.Statistics.Deserialize(new Dictionary<string, object> { { "TotalIAPs", 1 } });
+        Send(banners, "ScreensManager_ScreenFocused", materials);
+        Assert.False(banners.IsBannerVisble);
+    }
+
+    [Fact]
+    public void J37_StatisticsCountModelEventsAndKeepThemAcrossASave()
+    {
+        TestGame.LoadWithApp();
+        AppModel model = AppModel.Instance;
+        PlayerProgress player = model.PlayerProgress;
+        player.AddCash(300);
+        player.SpendCash(100);
+        player.AddGiftCards(5);
+        Assert.True(player.ConvertGiftCardsToCoins(2, 500));
+        Assert.False(player.ConvertGiftCardsToCoins(50, 500));
+
+        IList<ClothesRack> racks = model.Boutique.currentFloor.clothesRacks;
+        racks[0].SaleProcess = new SaleProcessModel { productionLevel = model.ProductionLevelsManager.GetProductionLevels()[2] };
+        racks[1].SaleProcess = new SaleProcessModel { productionLevel = new ProductionLevel { SalesTime = 60 } };
+        racks[0].SaleProcess.StartProduction();
+        racks[1].SaleProcess.StartProduction();
+        Assert.Equal(1, Debug.ErrorCount);
+        foreach (ClothesRack rack in racks)
+        {
+            rack.SaleProcess = null;
+        }
+        model.Serialize();
+
+        TestGame.Load(freshData: false);
+        Statistics stats = model.Statistics;
+        Assert.Equal(800, stats.CoinsEarned);
+        Assert.Equal(100, stats.CoinsSpent);
+        Assert.Equal(5, stats.GiftCardsEarned);
+        Assert.Equal(2, stats.GiftCardsSpent);
+        Assert.Equal(1, stats.TotalGCtoCoinsConversionsDone);
+        Assert.Equal(2, stats.TotalProductionsStarted);
+        Assert.Equal("0;0;1;0;0", stats.TotalProductionsStartedByLength);
+    }
+
+    [Fact]
+    public void J38_PackagesCsvListsEachStoreIdOnceWithAPriceOfAtLeastOne()
+    {
+        PackagesManager manager = TestGame.Load().FashionPackagesManager;
+        Dictionary<string, Package> packages = new Dictionary<string, Package>(TestGame.Get<Dictionary<string, Package>>(manager, "_packages"));
+        Package basics = packages["Basics"];
+        packages["Copy"] = new Package("Copy") { ProductID = packages["Evening Collection"].ProductID, PremiumPrice = 5 };
+        string folder = Path.Combine(Application.persistentDataPath, "csv");
+        Directory.CreateDirectory(folder);
+        string working = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(folder);
+        try
+        {
+            Send(typeof(PackageManagerCSVGPlayGenerator), "GenerateCSV", packages);
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(working);
+        }
+
+        string[] lines = File.ReadAllLines(Path.Combine(folder, "packages.csv"));
+        Assert.Equal(1 + 6, lines.Length);
+        Assert.StartsWith("\"Product ID\",", lines[0]);
+        Assert.Contains("\"" + basics.StoreProductID + "\",\"published\",\"managed_by_android\",\"false\",\"en_US; Basics; Basics\",\"true\",\"1000000\"", lines);
+        Assert.DoesNotContain(lines, l => l.Contains("Copy"));
+        Assert.Equal(1, Debug.ErrorCount);
+    }
+}
