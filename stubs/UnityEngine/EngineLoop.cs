@@ -16,9 +16,11 @@ namespace UnityEngine
         private static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> MethodCache = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
 
         // One frame: pending Starts, Update, coroutines, LateUpdate, then the objects destroyed
-        // during the frame go.
+        // during the frame go (those destroyed between frames go first, as before the engine's
+        // next Update).
         public static void RunFrame(float deltaTime = 1f / 30)
         {
+            DestroyPending();
             Time.Advance(deltaTime);
             foreach (MonoBehaviour b in Behaviours.ToArray())
             {
@@ -35,6 +37,11 @@ namespace UnityEngine
             SendToStarted("Update");
             RunCoroutines();
             SendToStarted("LateUpdate");
+            DestroyPending();
+        }
+
+        private static void DestroyPending()
+        {
             while (PendingDestroys.Count > 0)
             {
                 Object pending = PendingDestroys[0];
