@@ -39,8 +39,6 @@ namespace UnityEngine
             set { _persistentDataPath = value; }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-
         // What the code asked of the application, for the host to act on.
         public static string loadedLevelRequested;
         public static bool quitRequested;
@@ -272,7 +270,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public bool isDone { get { return true; } }
         public string text { get { return new TextAsset(bytes).text; } }
 
         public Texture2D texture

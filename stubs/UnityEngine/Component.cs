@@ -137,8 +137,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public int childCount { get { return _children.Count; } }
-
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
             Vector3 p = position;

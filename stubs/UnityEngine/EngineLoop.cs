@@ -55,11 +55,6 @@ namespace UnityEngine
             SendToActive("OnApplicationQuit");
         }
 
-        public static void Pause(bool paused)
-        {
-            SendToActive("OnApplicationPause", paused);
-        }
-
         // Forgets every live object (they compare equal to null afterwards), the time and what
         // the code asked of the application.
         public static void Reset()

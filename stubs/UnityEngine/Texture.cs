@@ -107,12 +107,6 @@ namespace UnityEngine
         {
         }
 
-        public bool Resize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
-        }
-
         // Copies a rectangle of the active render texture to (destX, destY).
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
