@@ -98,4 +98,28 @@ public static class XtensionMethods
     {
         return Utilities.AlignPosition(gameObject, horizontal, vertical);
     }
+
+    public static void SetSprite(this exSprite sprite, string name)
+    {
+        sprite.SetSprite(sprite.atlas, name);
+    }
+
+    /// <summary>
+    /// Shows the atlas element of that name; an atlas that is not loaded (null) selects none.
+    /// </summary>
+    public static void SetSprite(this exSprite sprite, exAtlas atlas, string name)
+    {
+        sprite.atlas = atlas;
+        sprite.index = atlas != null ? atlas.GetIndexByName(name) : -1;
+    }
+
+    public static void SetWrappedText(this exSpriteFont font, string text, float width)
+    {
+        font.text = Utilities.WrappedText(text, width, font);
+    }
+
+    public static void SetClippedText(this exSpriteFont font, string text, float width)
+    {
+        font.text = Utilities.ClippedText(text, width, font);
+    }
 }

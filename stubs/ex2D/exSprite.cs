@@ -9,16 +9,4 @@ public class exSprite : exPlane
     public Color color = Color.white;
     public float width;
     public float height;
-
-    public void SetSprite(string name)
-    {
-        SetSprite(atlas, name);
-    }
-
-    // An atlas that is not loaded (null) leaves no element selected.
-    public void SetSprite(exAtlas atlas, string name)
-    {
-        this.atlas = atlas;
-        index = atlas != null ? atlas.GetIndexByName(name) : -1;
-    }
 }

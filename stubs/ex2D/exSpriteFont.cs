@@ -1,6 +1,5 @@
 // Stand-in for the ex2D plugin's exSpriteFont: a plain text component that holds its text,
-// gradient colours, bitmap font and spacing (nothing is drawn). SetWrappedText/SetClippedText
-// are the game's wrapping helpers over Utilities.WrappedText/ClippedText.
+// gradient colours, bitmap font and spacing (nothing is drawn).
 using UnityEngine;
 
 public class exSpriteFont : exPlane
@@ -12,14 +11,4 @@ public class exSpriteFont : exPlane
     public float tracking;
     public bool useKerning;
     public Vector2 scale = Vector2.one;
-
-    public void SetWrappedText(string text, float width)
-    {
-        this.text = Utilities.WrappedText(text, width, this);
-    }
-
-    public void SetClippedText(string text, float width)
-    {
-        this.text = Utilities.ClippedText(text, width, this);
-    }
 }
