@@ -38,10 +38,15 @@ public class DesignScreenBottomPanel : MonoBehaviour
         {
             bool used = i < textures.Length;
             _slots[i].gameObject.SetActive(used);
-            _editButtons[i].gameObject.SetActive(used);
-            _deleteButtons[i].gameObject.SetActive(used);
-            if (used)
+            if (!used)
             {
+                _editButtons[i].Hide();
+                _deleteButtons[i].Hide();
+            }
+            else
+            {
+                _editButtons[i].ShowAndEnable();
+                _deleteButtons[i].ShowAndEnable();
                 _slots[i].renderer.material.mainTexture = textures[i];
                 TextureTools.NormalizeSpriteRatioForNewTexture(_slots[i], (Texture2D)textures[i], _slotSizes[i].x, _slotSizes[i].y);
             }

@@ -56,15 +56,11 @@ public class GenericScreen : GenericScreenBase
     }
 
     /// <summary>
-    /// Screens set their ID, name and header parts before calling this; the header follows them
-    /// when this screen is the one on show.
+    /// Screens call this first. The header follows a screen when the screens manager hands it to
+    /// the main GUI after its slide, not here.
     /// </summary>
     public virtual void Start()
     {
-        if (App.UI.ScreensManager.GetCurrentScreen() == this)
-        {
-            App.UI.MainGuiManager.OnChangeScreen(this);
-        }
     }
 
     /// <summary>

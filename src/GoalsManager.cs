@@ -72,7 +72,7 @@ public class GoalsManager : IPlistSerializable
     // -1 means no config goal used yet, so the next goal is the first in the usual list.
     _latestCompletedGoalIndex[goalTerm] = -1;
     _currentGoals[goalTerm] = null;
-    ReplaceCompletedGoalsByNewOrCreate();
+    ReplaceCompletedGoalByNewOrCreate(goalTerm);
   }
 
   public Dictionary<string, object> Serialize()

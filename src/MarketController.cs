@@ -317,7 +317,7 @@ public class MarketController
     list.OnCloseByBackDelegate = OnPurchasePackBack;
     list.OnSelectedItemInLayeredListDelegate = OnPackageItemSelected;
     
-    list.SetButton("Purchase Pack");
+    list.SetButton("Purchase Pack", true);
     list.SetSignboard( string.Format("ALL THIS FOR JUST ${0:F2}", package.PremiumPrice));
     list.Title = package.Name;
     

@@ -32,11 +32,6 @@ public class BoutiqueTests
         }
     }
 
-    public static void Click(Button button)
-    {
-        typeof(Button).GetMethod("FireClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
-    }
-
     // A prefab sits under an inactive holder, so it never wakes; its copies do.
     public static T Prefab<T>(params object[] fieldsAndValues) where T : Component
     {
@@ -57,7 +52,7 @@ public class BoutiqueTests
         return go;
     }
 
-    private static T Drawn<T>(T sprite) where T : Component
+    public static T Drawn<T>(T sprite) where T : Component
     {
         (sprite.renderer ?? sprite.gameObject.AddComponent<MeshRenderer>()).sharedMaterial = new Material((Shader)null);
         return sprite;
@@ -118,11 +113,11 @@ public class BoutiqueTests
         started.productionStartTime -= level.ProductionTime;
         EngineLoop.RunFrame();
         Assert.Equal(SaleProcessState.ProductionFinished, started.state);
-        Click(TestGame.Get<Button>(view, "_button"));
+        TestGame.Click(TestGame.Get<Button>(view, "_button"));
         Assert.Equal(SaleProcessState.Selling, started.state);
         Assert.True(view.IsDressed);
         int cash = player.Cash;
-        Click(view.saleViewPivot.GetComponentInChildren<RewardBox>().GetComponentsInChildren<Button>().First(b => RewardType.Coin.Equals(b.Tag)));
+        TestGame.Click(view.saleViewPivot.GetComponentInChildren<RewardBox>().GetComponentsInChildren<Button>().First(b => RewardType.Coin.Equals(b.Tag)));
         Assert.Equal(cash + 10, player.Cash);
 
         // Half the sale time leaves ceil(4.5) = 5 of 9 piles; the rest sell at the end and free the rack.
@@ -158,17 +153,17 @@ public class BoutiqueTests
         RackView view = SetUpRack();
         SalePopup panel = NewSalePanel();
         SaleWizard.Create(rack, view, panel);
-        Click(TestGame.Get<Button>(view, "_button"));
+        TestGame.Click(TestGame.Get<Button>(view, "_button"));
         Assert.True(panel.gameObject.activeSelf);
 
         TestGame.Set(player, "_giftCards", 0);
-        Click(TestGame.Get<Button>(panel, "_rushSaleButton"));
+        TestGame.Click(TestGame.Get<Button>(panel, "_rushSaleButton"));
         Assert.Equal("No enough Gift Cards", BasicPopup.CurrentPopup.Title);
         BasicPopup.CurrentPopup.Close();
         Assert.False(rack.SaleProcess.isSaleRushed);
 
         TestGame.Set(player, "_giftCards", 2);
-        Click(TestGame.Get<Button>(panel, "_rushSaleButton"));
+        TestGame.Click(TestGame.Get<Button>(panel, "_rushSaleButton"));
         TestGame.PressOk();
         Assert.Equal(1, player.GiftCards);
         Assert.True(rack.SaleProcess.isSaleRushed);
@@ -229,9 +224,9 @@ public class BoutiqueTests
                 "_floorForSale", NewButton());
             Button forSale = TestGame.Get<Button>(elevator, "_floorForSale");
             EngineLoop.RunFrame();
-            Click(TestGame.Get<Button>(elevator, "_upButton"));
+            TestGame.Click(TestGame.Get<Button>(elevator, "_upButton"));
             BasicPopup before = BasicPopup.CurrentPopup;
-            Click(forSale);
+            TestGame.Click(forSale);
             Assert.Same(before, BasicPopup.CurrentPopup);
             for (int i = 0; i < 100 && elevator.IsAnimationPlaying; i++)
             {
@@ -242,7 +237,7 @@ public class BoutiqueTests
             Assert.Equal(1, floorShown);
 
             // Below its level the floor sells only for gift cards, confirmed twice: one is too few.
-            Click(forSale);
+            TestGame.Click(forSale);
             Assert.Equal("Locked Floor", BasicPopup.CurrentPopup.Title);
             TestGame.PressOk();
             TestGame.PressOk();
@@ -252,7 +247,7 @@ public class BoutiqueTests
 
             // From its level it sells for coins too (the popup's third button).
             TestGame.Set(player, "_level", 2);
-            Click(forSale);
+            TestGame.Click(forSale);
             Popup popup = (Popup)BasicPopup.CurrentPopup;
             typeof(Popup).GetMethod("Press", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(popup, new object[] { TestGame.Get<Action>(popup, "_thirdAction") });
@@ -262,7 +257,7 @@ public class BoutiqueTests
             // The premium floor sells for gift cards only.
             boutique.currentFloorNumber = 4;
             player.AddGiftCards(19);
-            Click(forSale);
+            TestGame.Click(forSale);
             Assert.Equal("Do you want to buy a new boutique floor for 20 Gift Cards?", BasicPopup.CurrentPopup.Message);
             TestGame.PressOk();
             Assert.Equal(0, player.GiftCards);

@@ -57,6 +57,7 @@ public class MarketTests
         LayeredList list = App.Controller.currentLayeredList;
         Assert.Equal(ListScreenType.PurchasePackage, App.Controller.GetCurrentListScreenType());
         Assert.Equal("ALL THIS FOR JUST $1.99", list.SignboardText);
+        Assert.True(list.IsButtonVisible);
 
         list.OnBottomButtonClickDelegate();
         Assert.Equal("Sorry", BasicPopup.CurrentPopup.Title);

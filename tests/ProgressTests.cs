@@ -80,9 +80,9 @@ public class ProgressTests
         PlayerProgress player = Model.PlayerProgress;
         Goal design = goals.CurrentGoals.Single(g => g.Term == GoalTerm.MediumTerm);
         Assert.IsType<DesignNewPiecesGoal>(design);
-        Goal completed = null;
+        List<Goal> completed = new List<Goal>();
         int collected = 0;
-        goals.GoalCompleted += g => completed = g;
+        goals.GoalCompleted += completed.Add;
         goals.GoalCollected += () => collected++;
         for (int i = 0; i < design.Quantity; i++)
         {
@@ -90,7 +90,8 @@ public class ProgressTests
             Model.PortfolioManager.DesignCreated(Model.PortfolioManager.CreateDesignedClothesItem("Piece", Guid.NewGuid().ToString(),
                 Model.ClothesModelManager.GetModelByName("Basic Tee", false)), null);
         }
-        Assert.Same(design, completed);
+        // Only the three current goals follow the game's events.
+        Assert.Same(design, Assert.Single(completed));
         Assert.True(goals.IsAnyGoalComplete);
 
         // The tap-rewards screen pays one part per item: 300 coins in 7 parts of 42.
@@ -100,7 +101,7 @@ public class ProgressTests
         int cash = player.Cash;
         foreach (Button item in screen.GetComponentsInChildren<Button>())
         {
-            BoutiqueTests.Click(item);
+            TestGame.Click(item);
         }
         Assert.Equal(cash + 294, player.Cash);
         goals.CollectGoal(design);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -99,6 +100,18 @@ public class StudioTests
         BasicPopup.CurrentPopup.Close();
 
         wizard.SetMaterialForLayer(1, Material("Pink Silk"));
+        // The strip under the design shows a slot per finished component; a slot's buttons report it.
+        Button[] edits = { new GameObject("edit").AddComponent<Button>(), new GameObject("edit").AddComponent<Button>(), new GameObject("edit").AddComponent<Button>() };
+        DesignScreenBottomPanel strip = TestGame.Create<DesignScreenBottomPanel>("_editButtons", edits, "_deleteButtons", edits,
+            "_slots", edits.Select(b => BoutiqueTests.Drawn(new GameObject("slot").AddComponent<CustomSprite>())).ToArray());
+        strip.SetTextures(new Texture[] { new Texture2D(4, 4), new Texture2D(4, 4) });
+        Assert.Equal(new[] { true, true, false }, edits.Select(b => b.transform.gameObject.activeSelf));
+        List<int> picked = new List<int>();
+        strip.EditTexture += picked.Add;
+        strip.OnFocus();
+        TestGame.Click(edits[1]);
+        Assert.Equal(new[] { 1 }, picked);
+        Assert.Equal(0, Debug.ExceptionCount);
         Press(screen, "OnDoneButton");
         Assert.Equal("Classic Shift Dress", BasicPopup.CurrentPopup.Message);
         BasicPopup.CurrentPopup.Message = "";

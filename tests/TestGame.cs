@@ -148,6 +148,11 @@ public static class TestGame
             .Invoke(popup, new object[] { Get<Action>(popup, "_okAction") });
     }
 
+    public static void Click(Button button)
+    {
+        typeof(Button).GetMethod("FireClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+    }
+
     public static void Set(object target, string field, object value)
     {
         FieldInfo info = null;

@@ -36,7 +36,10 @@ public static class Program
         Set(screen, "_loaderScreen", loader);
         Set(screen, "_fillBarMask", Add<exSprite>("FillBarMask"));
         Set(screen, "_fillBar", Add<Transform>("FillBar"));
-        Set(screen, "_warningPopupPrefab", Add<BasicPopup>("WarningPopup"));
+        // A prefab is an asset, not a scene object: it is kept apart and inactive, so it never wakes.
+        GameObject assets = new GameObject("Assets");
+        assets.SetActive(false);
+        Set(screen, "_warningPopupPrefab", Add<BasicPopup>("WarningPopup", assets));
         Set(screen, "_renderer", Add<PreviewsRenderer>("PreviewsRenderer"));
         scene.SetActive(true);
 
@@ -53,10 +56,10 @@ public static class Program
 
     private static GameObject scene;
 
-    private static T Add<T>(string name) where T : Component
+    private static T Add<T>(string name, GameObject parent = null) where T : Component
     {
         GameObject go = new GameObject(name);
-        go.transform.parent = scene.transform;
+        go.transform.parent = (parent ?? scene).transform;
         return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
     }
 
