@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Creates a copy of a prefab (a GameObject or a component of one), optionally under a parent.
-/// Under a parent the copy keeps the prefab's local position and scale.
+/// Under a parent the copy keeps the prefab's local position, rotation and scale.
 /// </summary>
 public static class Spawner
 {
@@ -16,12 +16,7 @@ public static class Spawner
         T copy = Instantiate(original);
         if (parent != null)
         {
-            Transform transform = GetTransform(copy);
-            Vector3 position = transform.localPosition;
-            Vector3 scale = transform.localScale;
-            transform.parent = parent;
-            transform.localPosition = position;
-            transform.localScale = scale;
+            GetTransform(copy).SetParent(parent);
         }
         return copy;
     }

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
@@ -25,7 +23,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform
         {
-            get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
+            get { return RuntimePlatform.LinuxPlayer; }
         }
 
         // Set by the host; the folder exists whenever it is read, as on a device.
@@ -90,19 +88,17 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width { get { return 1024; } }
         public static int height { get { return 768; } }
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         F3 = 284
     }
@@ -169,7 +165,6 @@ namespace UnityEngine
             _bytes = bytes;
         }
 
-        public byte[] bytes { get { return _bytes; } }
         public string text { get { return new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true).ReadToEnd(); } }
     }
 
@@ -187,7 +182,7 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
+        private static Object Load(string path, Type systemTypeInstance)
         {
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string folder = Path.GetDirectoryName(full);
@@ -233,9 +228,6 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full,
-        Minimal,
-        CancelOnInput,
         Hidden
     }
 
@@ -247,11 +239,10 @@ namespace UnityEngine
     }
 
     // No network: a request ends at once with an error, unless it names a local file.
-    public class WWW : IDisposable
+    public class WWW
     {
         public WWW(string url)
         {
-            this.url = url;
             bytes = new byte[0];
             if (!url.StartsWith("file://"))
             {
@@ -267,28 +258,13 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
         public string text { get { return new TextAsset(bytes).text; } }
 
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
-
         public static string EscapeURL(string s)
         {
             return WebUtility.UrlEncode(s);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

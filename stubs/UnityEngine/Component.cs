@@ -30,18 +30,10 @@ namespace UnityEngine
         public Camera camera { get { return _gameObject.camera; } }
         public Animation animation { get { return _gameObject.animation; } }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -134,10 +126,11 @@ namespace UnityEngine
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value, true); }
+            set { SetParent(value); }
         }
 
-        public void SetParent(Transform parent, bool worldPositionStays = true)
+        // The object keeps its place in the world.
+        private void SetParent(Transform parent)
         {
             Vector3 p = position;
             Quaternion r = rotation;
@@ -154,13 +147,10 @@ namespace UnityEngine
                     parent._children.Add(this);
                 }
             });
-            if (worldPositionStays)
-            {
-                position = p;
-                rotation = r;
-                Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
-                _localScale = new Vector3(ps.x != 0 ? s.x / ps.x : 0, ps.y != 0 ? s.y / ps.y : 0, ps.z != 0 ? s.z / ps.z : 0);
-            }
+            position = p;
+            rotation = r;
+            Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
+            _localScale = new Vector3(ps.x != 0 ? s.x / ps.x : 0, ps.y != 0 ? s.y / ps.y : 0, ps.z != 0 ? s.z / ps.z : 0);
         }
 
         public Transform GetChild(int index)

@@ -17,22 +17,12 @@ namespace UnityEngine
         private string _name;
 
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             _name = name;
             AddComponentSilently(typeof(Transform));
             EngineLoop.Objects.Add(this);
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         public override string name
@@ -48,12 +38,6 @@ namespace UnityEngine
         public bool activeInHierarchy
         {
             get { return _activeSelf && !_destroyed && (transform._parent == null || transform._parent.gameObject.activeInHierarchy); }
-        }
-
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
         }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -80,27 +64,25 @@ namespace UnityEngine
 
         // As the engine does, required components come first, and an active object's new
         // behaviour gets Awake and OnEnable at once.
-        public Component AddComponent(Type type)
+        public T AddComponent<T>() where T : Component
         {
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+            foreach (RequireComponent r in typeof(T).GetCustomAttributes(typeof(RequireComponent), true))
             {
-                Type required = r.m_Type0 == typeof(Collider) ? typeof(BoxCollider) : r.m_Type0;
                 if (GetComponent(r.m_Type0) == null)
                 {
-                    AddComponent(required);
+                    Activate(AddComponentSilently(r.m_Type0 == typeof(Collider) ? typeof(BoxCollider) : r.m_Type0));
                 }
             }
-            Component c = AddComponentSilently(type);
+            return (T)Activate(AddComponentSilently(typeof(T)));
+        }
+
+        private Component Activate(Component c)
+        {
             if (activeInHierarchy)
             {
                 EngineLoop.Activate(c);
             }
             return c;
-        }
-
-        public T AddComponent<T>() where T : Component
-        {
-            return (T)AddComponent(typeof(T));
         }
 
         public Component GetComponent(Type type)

@@ -178,9 +178,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; set; }
-        public Vector3 point { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics

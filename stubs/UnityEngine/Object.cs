@@ -35,16 +35,6 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, position, rotation);
-        }
-
         // Destroy ends the object after the current frame's updates; DestroyImmediate ends it now.
         public static void Destroy(Object obj)
         {
@@ -85,7 +75,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static Object Clone(Object original, Vector3? position, Quaternion rotation)
+        public static Object Instantiate(Object original)
         {
             if (original == null)
             {
@@ -110,11 +100,6 @@ namespace UnityEngine
                 }
             }
             root.name = source.name + "(Clone)";
-            if (position.HasValue)
-            {
-                root.transform.position = position.Value;
-                root.transform.rotation = rotation;
-            }
             foreach (Transform t in root.transform.Subtree())
             {
                 if (t.gameObject.activeInHierarchy)
@@ -130,7 +115,6 @@ namespace UnityEngine
             GameObject go = new GameObject(source.name);
             go._activeSelf = source._activeSelf;
             go.tag = source.tag;
-            go.layer = source.layer;
             map[source] = go;
             map[source.transform] = go.transform;
             for (int i = 1; i < source._components.Count; i++)

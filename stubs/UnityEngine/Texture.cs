@@ -8,24 +8,13 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
 
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0,
-        Depth = 1
-    }
-
     public enum FilterMode
     {
-        Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public enum TextureWrapMode
@@ -176,7 +165,7 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
 
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.ARGB32)
+        public RenderTexture(int width, int height, int depth)
         {
             Allocate(width, height);
         }
@@ -184,10 +173,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
