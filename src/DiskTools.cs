@@ -76,7 +76,6 @@ public static class DiskTools
     public static void SaveTextureToFile(Texture2D texture, string name)
     {
         string path = GeneratedContentDirectory + name + ".png";
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllBytes(path, texture.EncodeToPNG());
     }
 

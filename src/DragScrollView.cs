@@ -9,7 +9,7 @@ using UnityEngine;
 public class DragScrollView : MonoBehaviour
 {
     /// <summary>
-    /// Gliding slower than this, in world units a second, does not count as moving.
+    /// Gliding slower than this, in the list's own units a second, does not count as moving.
     /// </summary>
     private const float StopSpeed = 50f;
 

@@ -75,7 +75,7 @@ public class GenericImagePreview : CustomSprite
         {
             return;
         }
-        Vector2 textureSize = new Vector2(texture.width, texture.height);
+        Vector2 textureSize = texture.GetSize();
         switch (_scaleType)
         {
             case PreviewScaleTypeEnum.NoScale:

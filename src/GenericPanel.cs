@@ -26,8 +26,7 @@ public abstract class GenericPanel : MonoBehaviour
 
     protected void PositionToScreenCenter()
     {
-        Vector2 center = MainCamera.Instance.ScreenRect.center;
-        transform.position = new Vector3(center.x, center.y, transform.position.z);
+        transform.position = gameObject.AlignPosition(AlignHorizontal.MIDDLE, AlignVertical.MIDDLE);
     }
 
     /// <summary>

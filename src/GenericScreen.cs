@@ -56,8 +56,8 @@ public class GenericScreen : GenericScreenBase
     }
 
     /// <summary>
-    /// Screens call this first. The header follows a screen when the screens manager hands it to
-    /// the main GUI after its slide, not here.
+    /// Nothing to set up: the header follows a screen when the screens manager hands it to the
+    /// main GUI after its slide.
     /// </summary>
     public virtual void Start()
     {

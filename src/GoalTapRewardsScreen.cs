@@ -34,9 +34,8 @@ public class GoalTapRewardsScreen : GenericScreenBase
         _itemsLeft = goal.RewardItemCount;
         for (int i = 0; i < _itemsLeft; i++)
         {
-            Button item = Spawner.Instantiate(_rewardItemPrefabs[(int)goal.RewardType], transform);
-            item.transform.position = new Vector3(spawnPosition.x + UnityEngine.Random.Range(-_spread, _spread),
-                spawnPosition.y + UnityEngine.Random.Range(-_spread, _spread), transform.position.z);
+            Button item = Spawner.Instantiate(_rewardItemPrefabs[(int)goal.RewardType], transform, new Vector3(spawnPosition.x + UnityEngine.Random.Range(-_spread, _spread),
+                spawnPosition.y + UnityEngine.Random.Range(-_spread, _spread), transform.position.z), false);
             item.onClick += Item_Click;
         }
     }

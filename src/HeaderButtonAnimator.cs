@@ -54,10 +54,8 @@ public class HeaderButtonAnimator : MonoBehaviour
         }
         _isVisible = visible;
 
-        Vector3 from = transform.localPosition;
-        Vector3 to = visible ? _shownPosition : _shownPosition + _hiddenOffset;
         // A slide still running the other way is dropped; the new one starts where it stopped.
-        MyTween.CancelTweensByToken(this);
-        MyTween.AddFloatTween(value => transform.localPosition = Vector3.Lerp(from, to, value), EasingType.CubicOut, _animationTime, 0, 1, this);
+        MyTween.CancelTweensByToken(transform);
+        MyTween.AddTranslationTween(transform, visible ? _shownPosition : _shownPosition + _hiddenOffset, EasingType.CubicOut, _animationTime, null, true);
     }
 }

@@ -27,7 +27,6 @@ public class RewardBox : MonoBehaviour
     public event Action<RewardType> onItemClick;
 
     private int _itemsLeft;
-    private bool _isCounted;
 
     public void Init(int cashCount, int spCount)
     {
@@ -41,7 +40,6 @@ public class RewardBox : MonoBehaviour
         }
         _itemsLeft = cashCount + spCount;
 
-        _isCounted = true;
         ChangeCount(1);
         // Listeners may take the buttons around off screen; the items stay clickable.
         Button.SetChildrenOnScreen(gameObject);
@@ -71,10 +69,7 @@ public class RewardBox : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (_isCounted)
-        {
-            ChangeCount(-1);
-        }
+        ChangeCount(-1);
     }
 
     private static void ChangeCount(int delta)

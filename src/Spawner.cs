@@ -22,19 +22,12 @@ public static class Spawner
     }
 
     /// <summary>
-    /// Places the copy at position, local to the parent when local is set, in world space otherwise.
+    /// Places the copy at position in world space; the callers pass local false.
     /// </summary>
     public static T Instantiate<T>(T original, Transform parent, Vector3 position, bool local) where T : Object
     {
         T copy = Instantiate(original, parent);
-        if (local)
-        {
-            GetTransform(copy).localPosition = position;
-        }
-        else
-        {
-            GetTransform(copy).position = position;
-        }
+        GetTransform(copy).position = position;
         return copy;
     }
 

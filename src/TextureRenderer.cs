@@ -48,7 +48,6 @@ public class TextureRenderer : MonoBehaviour
         GL.Clear(false, true, Color.clear);
         foreach (TextureToBlend textureToBlend in textures)
         {
-            _material.mainTexture = textureToBlend.Texture;
             _material.color = textureToBlend.Color;
             Graphics.Blit(textureToBlend.Texture, _material);
         }
@@ -68,7 +67,8 @@ public class TextureRenderer : MonoBehaviour
 
     /// <summary>
     /// The dress template shaded by the material: the material is repeated tiling times across the
-    /// dress and multiplies the dress colours by its alpha; the dress keeps its outline (alpha).
+    /// dress and multiplies the dress colours by the material colour, weighted by the material's
+    /// alpha; the dress keeps its outline (alpha).
     /// </summary>
     public Texture2D GetDressTexture(Texture2D dress, Texture material, float tiling)
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -32,19 +31,6 @@ public class BoutiqueTests
         }
     }
 
-    // A prefab sits under an inactive holder, so it never wakes; its copies do.
-    public static T Prefab<T>(params object[] fieldsAndValues) where T : Component
-    {
-        GameObject holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        T prefab = Child(holder.transform, typeof(T).Name).AddComponent<T>();
-        for (int i = 0; i < fieldsAndValues.Length; i += 2)
-        {
-            TestGame.Set(prefab, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
-        }
-        return prefab;
-    }
-
     private static GameObject Child(Component parent, string name)
     {
         GameObject go = new GameObject(name);
@@ -66,11 +52,11 @@ public class BoutiqueTests
     // What the boutique scene holds for a sale: the wizard prefab in ResourceHolder and a rack view.
     private static RackView SetUpRack()
     {
-        TestGame.Set(ResourceHolder.Instance, "_saleWizardPrefab", Prefab<SaleWizard>(
-            "_clothProductionViewPrefab", Prefab<ClothProductionView>("_progressBar", new GameObject("bar").AddComponent<exSprite>()),
-            "_rewardBoxPrefab", Prefab<RewardBox>("_coinPrefab", Prefab<Button>(), "_spPrefab", Prefab<Button>()),
-            "_saleProcessPrefab", Prefab<SaleProcess>("_coinEmitter", new GameObject("coins").AddComponent<ParticleSystem>(),
-                "_pileItemPrefab", Drawn(Prefab<exSprite>()), "_stackPanel", new GameObject("stack"),
+        TestGame.Set(ResourceHolder.Instance, "_saleWizardPrefab", TestGame.Prefab<SaleWizard>(
+            "_clothProductionViewPrefab", TestGame.Prefab<ClothProductionView>("_progressBar", new GameObject("bar").AddComponent<exSprite>()),
+            "_rewardBoxPrefab", TestGame.Prefab<RewardBox>("_coinPrefab", TestGame.Prefab<Button>(), "_spPrefab", TestGame.Prefab<Button>()),
+            "_saleProcessPrefab", TestGame.Prefab<SaleProcess>("_coinEmitter", new GameObject("coins").AddComponent<ParticleSystem>(),
+                "_pileItemPrefab", Drawn(TestGame.Prefab<exSprite>()), "_stackPanel", new GameObject("stack"),
                 "_timeLabel", new GameObject("time").AddComponent<exSpriteFont>(), "_timerPanel", new GameObject("timer"))).gameObject);
         GameObject rack = new GameObject("rack");
         return TestGame.Create<RackView>("_button", Child(rack.transform, "button").AddComponent<Button>(),
@@ -85,8 +71,7 @@ public class BoutiqueTests
 
     private static DesignedClothesItem Design()
     {
-        DesignedClothesItem design = Model.PortfolioManager.CreateDesignedClothesItem("For sale", Guid.NewGuid().ToString(),
-            Model.ClothesModelManager.GetModelByName("Classic Shift Dress", false));
+        DesignedClothesItem design = TestGame.Design("For sale");
         design.Image = design.PileImage = new GenericImage("boutique-saleprocess-clothing", GenericImage.ImageSource.Resource);
         return design;
     }
@@ -248,9 +233,7 @@ public class BoutiqueTests
             // From its level it sells for coins too (the popup's third button).
             TestGame.Set(player, "_level", 2);
             TestGame.Click(forSale);
-            Popup popup = (Popup)BasicPopup.CurrentPopup;
-            typeof(Popup).GetMethod("Press", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(popup, new object[] { TestGame.Get<Action>(popup, "_thirdAction") });
+            TestGame.PressOk("_thirdAction");
             Assert.Equal(0, player.Cash);
             Assert.True(boutique.currentFloor.Purchased && boutique.currentFloor.Unlocked);
 

@@ -326,12 +326,10 @@ public class ClientTests
     {
         Random.seed = 1;
         TestGame.LoadWithApp();
-        GameObject prefab = new GameObject("AnnasTip");
-        prefab.SetActive(false);
-        exSpriteFont message = prefab.AddComponent<exSpriteFont>();
+        exSpriteFont message = TestGame.Prefab<exSpriteFont>();
         message.fontInfo = new exBitmapFont { charInfos = { new exBitmapFont.CharInfo { id = ' ', xadvance = 1 } } };
-        TestGame.Set(prefab.AddComponent<TipSystemView>(), "_message", message);
-        TestGame.Create<ResourceHolder>("_annasTipPrefab", prefab);
+        TestGame.Set(message.gameObject.AddComponent<TipSystemView>(), "_message", message);
+        TestGame.Create<ResourceHolder>("_annasTipPrefab", message.gameObject);
         TipSystemController tips = App.Controller.TipSystemController;
         Client brooke = Client("client_brooke_01");
         ClientRequest request = brooke.GetRequests()[0], other = brooke.GetRequests()[1];

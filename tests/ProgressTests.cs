@@ -87,8 +87,7 @@ public class ProgressTests
         for (int i = 0; i < design.Quantity; i++)
         {
             Assert.False(goals.IsAnyGoalComplete);
-            Model.PortfolioManager.DesignCreated(Model.PortfolioManager.CreateDesignedClothesItem("Piece", Guid.NewGuid().ToString(),
-                Model.ClothesModelManager.GetModelByName("Basic Tee", false)), null);
+            Model.PortfolioManager.DesignCreated(TestGame.Design("Piece", "Basic Tee"), null);
         }
         // Only the three current goals follow the game's events.
         Assert.Same(design, Assert.Single(completed));
@@ -96,7 +95,7 @@ public class ProgressTests
 
         // The tap-rewards screen pays one part per item: 300 coins in 7 parts of 42.
         GoalTapRewardsScreen screen = TestGame.Create<GoalTapRewardsScreen>("_rewardItemPrefabs",
-            Enumerable.Range(0, 5).Select(i => BoutiqueTests.Prefab<Button>()).ToArray());
+            Enumerable.Range(0, 5).Select(i => TestGame.Prefab<Button>()).ToArray());
         screen.Init(design, Vector3.zero);
         int cash = player.Cash;
         foreach (Button item in screen.GetComponentsInChildren<Button>())

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Fashion;
 using Tutorial;
@@ -12,30 +11,13 @@ using Xunit;
 
 public class SessionTests
 {
-    private const BindingFlags Private = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
-
-    // Calls a private method or engine message (App.Awake needs the Main scene, so App is never awoken).
-    private static object Send(object target, string message, params object[] args)
-    {
-        Type type = target as Type ?? target.GetType();
-        return type.GetMethod(message, Private).Invoke(target is Type ? null : target, args);
-    }
-
+    // App.Awake needs the Main scene, so App is never awoken: its engine messages are sent by hand.
     private static App NewApp()
     {
         // The Main scene's Utilities, whose NetTool the Swrve session end reads.
-        TestGame.Create<Utilities>("_netTool", Inactive<NetTool>());
+        TestGame.Create<Utilities>("_netTool", TestGame.Prefab<NetTool>());
         EngineLoop.RunFrame();
-        GameObject go = new GameObject("App");
-        go.SetActive(false);
-        return go.AddComponent<App>();
-    }
-
-    private static T Inactive<T>() where T : Component
-    {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
+        return TestGame.Prefab<App>();
     }
 
     private static string Console_(Action action)
@@ -68,24 +50,24 @@ public class SessionTests
         TimeSpan before = model.IngameTime;
         Thread.Sleep(20);
 
-        Send(app, "OnApplicationPause", true);
+        TestGame.Send(app, "OnApplicationPause", true);
         Assert.True(model.IngameTime - before >= TimeSpan.FromMilliseconds(20));
         Assert.Equal(model.IngameTime.ToString(), ReadSave()["ingameTime"]);
         Dictionary<string, object> state = (Dictionary<string, object>)PlistCS.Plist.readPlist(DiskTools.AppStatePath);
         Assert.True(((Dictionary<string, object>)state["TapJoy"]).ContainsKey("LaunchedOfferWall"));
 
-        Send(app, "OnApplicationPause", false);
+        TestGame.Send(app, "OnApplicationPause", false);
         Assert.False(File.Exists(DiskTools.AppStatePath));
         Assert.False(App.Controller.Deserialize());
 
-        IEnumerator quit = (IEnumerator)Send(app, "QuitCoroutine");
+        IEnumerator quit = (IEnumerator)TestGame.Send(app, "QuitCoroutine");
         Assert.True(quit.MoveNext());
         Assert.IsType<WaitForSeconds>(quit.Current);
         Assert.False(Application.quitRequested);
         Assert.False(quit.MoveNext());
         Assert.True(Application.quitRequested);
         File.Delete(DiskTools.SaveDataPath);
-        Send(app, "OnApplicationQuit");
+        TestGame.Send(app, "OnApplicationQuit");
         Assert.True(File.Exists(DiskTools.SaveDataPath));
         Assert.Equal(0, Debug.ExceptionCount + Debug.ErrorCount);
     }
@@ -166,7 +148,7 @@ public class SessionTests
             Assert.False(File.Exists(DiskTools.SaveDataPath));
             Assert.False(File.Exists(DiskTools.AppStatePath));
             Assert.False(Directory.Exists(DiskTools.GeneratedContentDirectory));
-            Send(app, "OnApplicationQuit");
+            TestGame.Send(app, "OnApplicationQuit");
             Assert.False(File.Exists(DiskTools.SaveDataPath));
         }
         finally
@@ -308,16 +290,16 @@ public class SessionTests
         Assert.Contains("activated on Announcement", shown);
 
         MobClixController banners = new MobClixController(App.UI.ScreensManager);
-        ListMaterialScreen materials = Inactive<ListMaterialScreen>();
-        Send(banners, "ScreensManager_ScreenFocused", materials);
+        ListMaterialScreen materials = TestGame.Prefab<ListMaterialScreen>();
+        TestGame.Send(banners, "ScreensManager_ScreenFocused", materials);
         Assert.False(banners.IsBannerVisble);
         model.PlayerProgress.Deserialize(new Dictionary<string, object> { { "level", 3 } });
-        Send(banners, "ScreensManager_ScreenFocused", materials);
+        TestGame.Send(banners, "ScreensManager_ScreenFocused", materials);
         Assert.True(banners.IsBannerVisble);
-        Send(banners, "ScreensManager_ScreenFocused", Inactive<StudioScreen>());
+        TestGame.Send(banners, "ScreensManager_ScreenFocused", TestGame.Prefab<StudioScreen>());
         Assert.False(banners.IsBannerVisble);
         model.Statistics.Deserialize(new Dictionary<string, object> { { "TotalIAPs", 1 } });
-        Send(banners, "ScreensManager_ScreenFocused", materials);
+        TestGame.Send(banners, "ScreensManager_ScreenFocused", materials);
         Assert.False(banners.IsBannerVisble);
     }
 
@@ -369,7 +351,7 @@ public class SessionTests
         Directory.SetCurrentDirectory(folder);
         try
         {
-            Send(typeof(PackageManagerCSVGPlayGenerator), "GenerateCSV", packages);
+            TestGame.Send(typeof(PackageManagerCSVGPlayGenerator), "GenerateCSV", packages);
         }
         finally
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Fashion;
 using UnityEngine;
 using Xunit;
@@ -28,17 +27,6 @@ public class StudioTests
         wizard.Start_ChooseClothesModel(null);
         App.Controller.currentLayeredList.OnSelectedItemInLayeredListDelegate(Clothes(name), null);
         return wizard;
-    }
-
-    private static DesignedClothesItem Design(string name, string model = "Classic Shift Dress")
-    {
-        return Model.PortfolioManager.CreateDesignedClothesItem(name, Guid.NewGuid().ToString(), Clothes(model));
-    }
-
-    private static void Press(object screen, string handler)
-    {
-        screen.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-            .Invoke(screen, handler == "OnDoneButton" ? null : new object[] { null });
     }
 
     [Fact]
@@ -95,7 +83,7 @@ public class StudioTests
         wizard.SetMaterialForLayer(1, Material("Floral Cotton"));
         DesignScreen screen = TestGame.Create<DesignScreen>();
 
-        Press(screen, "OnDoneButton");
+        TestGame.Send(screen, "OnDoneButton");
         Assert.Equal("No enough Gift Cards", BasicPopup.CurrentPopup.Title);
         BasicPopup.CurrentPopup.Close();
 
@@ -112,7 +100,7 @@ public class StudioTests
         TestGame.Click(edits[1]);
         Assert.Equal(new[] { 1 }, picked);
         Assert.Equal(0, Debug.ExceptionCount);
-        Press(screen, "OnDoneButton");
+        TestGame.Send(screen, "OnDoneButton");
         Assert.Equal("Classic Shift Dress", BasicPopup.CurrentPopup.Message);
         BasicPopup.CurrentPopup.Message = "";
         TestGame.PressOk();
@@ -124,9 +112,9 @@ public class StudioTests
 
         for (int i = 0; i < 8; i++)
         {
-            Design("Dress " + i, i % 2 == 0 ? "Classic Shift Dress" : "Sleeveless Shift Dress");
+            TestGame.Design("Dress " + i, i % 2 == 0 ? "Classic Shift Dress" : "Sleeveless Shift Dress");
         }
-        Design("Tee", "Basic Tee");
+        TestGame.Design("Tee", "Basic Tee");
         ConfirmClothesModelScreen confirm = TestGame.Create<ConfirmClothesModelScreen>("_clothesModel", Clothes("Classic Shift Dress"));
         confirm.OnConfirmCreateDesignButton(null);
         Assert.Equal("Too Many Designs", BasicPopup.CurrentPopup.Title);
@@ -144,9 +132,9 @@ public class StudioTests
         portfolio.ShowModelCLothesList(null);
         Assert.Equal("No designs", BasicPopup.CurrentPopup.Title);
 
-        DesignedClothesItem first = Design("First");
-        Design("Second", "Sleeveless Shift Dress");
-        DesignedClothesItem tee = Design("Tee", "Basic Tee");
+        DesignedClothesItem first = TestGame.Design("First");
+        TestGame.Design("Second", "Sleeveless Shift Dress");
+        DesignedClothesItem tee = TestGame.Design("Tee", "Basic Tee");
         Assert.Equal(new[] { "Dress", "Top" }, Model.PortfolioManager.GetAllGroups().Select(g => g.Name));
         Assert.Equal(2, Model.PortfolioManager.GetGroupByIndex(0).GetClothesItems().Count);
 
@@ -169,8 +157,8 @@ public class StudioTests
     public void J20_ArchivingPutsTheWholePortfolioIntoANamedCollection()
     {
         TestGame.LoadWithApp();
-        DesignedClothesItem first = Design("First");
-        DesignedClothesItem tee = Design("Tee", "Basic Tee");
+        DesignedClothesItem first = TestGame.Design("First");
+        DesignedClothesItem tee = TestGame.Design("Tee", "Basic Tee");
         PortfolioScreen portfolio = TestGame.Create<PortfolioScreen>();
         portfolio.ShowModelCLothesList(null);
         App.Controller.currentLayeredList.OnBottomButtonClickDelegate(null, null);
@@ -199,9 +187,9 @@ public class StudioTests
         Assert.Equal("No archived collections", BasicPopup.CurrentPopup.Title);
         BasicPopup.CurrentPopup.Close();
 
-        Design("Old");
+        TestGame.Design("Old");
         Model.ArhiveManager.AddCollection("Winter");
-        Design("Newer");
+        TestGame.Design("Newer");
         Model.ArhiveManager.AddCollection("Spring");
         portfolio.ShowCollectionsList(null);
         Assert.Equal("ListScreen", ui.ScreensAsked.Last());
@@ -217,7 +205,7 @@ public class StudioTests
     public void J22_RestoringAnArchivedDesignCostsTwoGiftCards()
     {
         TestGame.LoadWithApp();
-        DesignedClothesItem design = Design("Old");
+        DesignedClothesItem design = TestGame.Design("Old");
         Model.ArhiveManager.AddCollection("Winter");
         PortfolioScreen portfolio = TestGame.Create<PortfolioScreen>();
         portfolio.ShowCollectionsList(null);
@@ -226,7 +214,7 @@ public class StudioTests
         // As ConfirmClothesModelScreen.Start takes the archive's current item.
         ConfirmClothesModelScreen confirm = TestGame.Create<ConfirmClothesModelScreen>("_designedClothesItem", Model.ArhiveManager.GetCurrentItem());
 
-        Press(confirm, "OnRestore");
+        TestGame.Send(confirm, "OnRestore", (object)null);
         TestGame.PressOk();
         Assert.Equal("No enough Gift Cards", BasicPopup.CurrentPopup.Title);
         Assert.Contains("It costs 2 Gift Cards", BasicPopup.CurrentPopup.Message);
@@ -234,7 +222,7 @@ public class StudioTests
         Assert.True(Model.PortfolioManager.isEmpty);
 
         Model.PlayerProgress.AddGiftCards(2);
-        Press(confirm, "OnRestore");
+        TestGame.Send(confirm, "OnRestore", (object)null);
         TestGame.PressOk();
         Assert.Equal(1, Model.PlayerProgress.GiftCards);
         Assert.Same(design, Assert.Single(Model.PortfolioManager.GetItems()));

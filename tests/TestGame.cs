@@ -24,12 +24,11 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Stands in for what only the Main scene holds: the HUD and the screen stack. It counts the
-    /// HUD refreshes and records the screens asked for.
+    /// Stands in for what only the Main scene holds: the HUD and the screen stack. It records the
+    /// screens asked for.
     /// </summary>
     public class SceneUI : IAppUI, IMainGuiManager, IScreensManager
     {
-        public int Updates;
         public readonly List<string> ScreensAsked = new List<string>();
 
         public IScreensManager ScreensManager { get { return this; } }
@@ -41,7 +40,7 @@ public static class TestGame
         public bool IsHintOnScreen { get { return false; } }
 
         public event Action ClientProfileButtonClicked { add { } remove { } }
-        public void UpdateGUI() { Updates++; }
+        public void UpdateGUI() { }
         public void ShowScreenByIndex(int index) { }
         public void OnChangeScreen(GenericScreen objectSlideTo) { }
         public bool IsActive { get; set; }
@@ -140,12 +139,39 @@ public static class TestGame
         return component;
     }
 
-    /// <summary>Presses the OK button of the popup on top, as the player would.</summary>
-    public static void PressOk()
+    // A prefab sits under an inactive holder, so it never wakes; its copies do.
+    public static T Prefab<T>(params object[] fieldsAndValues) where T : Component
+    {
+        GameObject holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.parent = holder.transform;
+        T prefab = go.AddComponent<T>();
+        for (int i = 0; i < fieldsAndValues.Length; i += 2)
+        {
+            Set(prefab, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+        }
+        return prefab;
+    }
+
+    public static DesignedClothesItem Design(string name = "Piece", string model = "Classic Shift Dress")
+    {
+        return AppModel.Instance.PortfolioManager.CreateDesignedClothesItem(name, Guid.NewGuid().ToString(),
+            AppModel.Instance.ClothesModelManager.GetModelByName(model, false));
+    }
+
+    /// <summary>Presses a button of the popup on top (OK unless another is named), as the player would.</summary>
+    public static void PressOk(string action = "_okAction")
     {
         Popup popup = (Popup)BasicPopup.CurrentPopup;
-        typeof(Popup).GetMethod("Press", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(popup, new object[] { Get<Action>(popup, "_okAction") });
+        Send(popup, "Press", Get<Action>(popup, action));
+    }
+
+    /// <summary>Calls a method or engine message at any access level; a type calls a static one.</summary>
+    public static object Send(object target, string method, params object[] args)
+    {
+        Type type = target as Type ?? target.GetType();
+        return type.GetMethod(method, AnyField).Invoke(target is Type ? null : target, args);
     }
 
     public static void Click(Button button)
@@ -155,21 +181,21 @@ public static class TestGame
 
     public static void Set(object target, string field, object value)
     {
-        FieldInfo info = null;
-        for (Type t = target as Type ?? target.GetType(); info == null; t = t.BaseType)
-        {
-            info = t.GetField(field, AnyField);
-        }
-        info.SetValue(target is Type ? null : target, value);
+        Field(target, field).SetValue(target is Type ? null : target, value);
     }
 
     public static T Get<T>(object target, string field)
+    {
+        return (T)Field(target, field).GetValue(target is Type ? null : target);
+    }
+
+    private static FieldInfo Field(object target, string field)
     {
         FieldInfo info = null;
         for (Type t = target as Type ?? target.GetType(); info == null; t = t.BaseType)
         {
             info = t.GetField(field, AnyField);
         }
-        return (T)info.GetValue(target is Type ? null : target);
+        return info;
     }
 }

@@ -18,8 +18,8 @@ namespace Tween
         private readonly MyTweenProgress _progress = new MyTweenProgress();
         private bool _endValueSet;
 
-        public MyFloatCoroutineTween(Func<MyTweenProgress, IEnumerator> updater, EasingType easing, float duration, float from, float to, object token, Action oncomplete)
-            : base(null, easing, duration, from, to, token, oncomplete)
+        public MyFloatCoroutineTween(Func<MyTweenProgress, IEnumerator> updater, EasingType easing, float duration, float from, float to, Action oncomplete)
+            : base(null, easing, duration, from, to, null, oncomplete)
         {
             _progress.Value = from;
             _progress.IsActive = true;

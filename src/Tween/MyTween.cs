@@ -42,9 +42,9 @@ namespace Tween
             Add(new MyFloatTween(callback, easing, duration, from, to, token, oncomplete));
         }
 
-        public static void AddCoroutineTween(Func<MyFloatCoroutineTween.MyTweenProgress, IEnumerator> updater, EasingType easing, float duration, float from, float to, object token = null, Action oncomplete = null)
+        public static void AddCoroutineTween(Func<MyFloatCoroutineTween.MyTweenProgress, IEnumerator> updater, EasingType easing, float duration, float from, float to, Action oncomplete = null)
         {
-            Add(new MyFloatCoroutineTween(updater, easing, duration, from, to, token, oncomplete));
+            Add(new MyFloatCoroutineTween(updater, easing, duration, from, to, oncomplete));
         }
 
         public static void AddTranslationTween(Transform target, Vector3 to, EasingType easing, float duration, Action oncomplete = null, bool local = false)

@@ -1,7 +1,7 @@
 // Stand-in for the PlistCS library: reads and writes Apple XML plists (PLIST 1.0 DTD form) with
-// System.Xml.Linq. integer -> Int32 (Int64 when too large), real -> double (invariant culture),
-// string, true/false -> bool, dict -> Dictionary<string, object>, array -> List<object>,
-// date -> DateTime, data -> byte[]. Binary plists are not handled.
+// System.Xml.Linq. integer -> Int32, real -> double (invariant culture), string, true/false -> bool,
+// dict -> Dictionary<string, object>, array -> List<object>: the types the game reads and writes.
+// Binary plists are not handled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,9 +20,7 @@ namespace PlistCS
 
         public static object readPlistSource(string source)
         {
-            XElement root = XDocument.Parse(source, LoadOptions.PreserveWhitespace).Root;
-            XElement value = root.Name == "plist" ? root.Elements().First() : root;
-            return Parse(value);
+            return Parse(XDocument.Parse(source, LoadOptions.PreserveWhitespace).Root.Elements().First());
         }
 
         public static void writeXml(object value, string path)
@@ -51,20 +49,13 @@ namespace PlistCS
                 case "string":
                     return e.Value;
                 case "integer":
-                    int n;
-                    if (int.TryParse(e.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
-                        return n;
-                    return long.Parse(e.Value, CultureInfo.InvariantCulture);
+                    return int.Parse(e.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
                 case "real":
                     return double.Parse(e.Value, CultureInfo.InvariantCulture);
                 case "true":
                     return true;
                 case "false":
                     return false;
-                case "date":
-                    return DateTime.Parse(e.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
-                case "data":
-                    return Convert.FromBase64String(string.Concat(e.Value.Where(c => !char.IsWhiteSpace(c))));
             }
             throw new FormatException("Unknown plist element <" + e.Name + ">");
         }
@@ -76,16 +67,10 @@ namespace PlistCS
                 return new XElement("string", (string)value ?? string.Empty);
             if (value is bool)
                 return new XElement((bool)value ? "true" : "false");
-            if (value is float)
-                return new XElement("real", ((float)value).ToString("R", CultureInfo.InvariantCulture));
-            if (value is double || value is decimal)
-                return new XElement("real", Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture));
-            if (value is Enum || value is int || value is long || value is short || value is byte || value is uint || value is ushort || value is sbyte)
-                return new XElement("integer", Convert.ToInt64(value).ToString(CultureInfo.InvariantCulture));
-            if (value is DateTime)
-                return new XElement("date", ((DateTime)value).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture));
-            if (value is byte[])
-                return new XElement("data", Convert.ToBase64String((byte[])value));
+            if (value is double)
+                return new XElement("real", ((double)value).ToString("R", CultureInfo.InvariantCulture));
+            if (value is int)
+                return new XElement("integer", ((int)value).ToString(CultureInfo.InvariantCulture));
             if (value is IDictionary)
             {
                 var dict = new XElement("dict");

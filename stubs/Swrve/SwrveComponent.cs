@@ -1,5 +1,6 @@
-// Stand-in for the Swrve analytics SDK component: no network, so events go nowhere and nothing is
-// loaded or saved; the A/B user resources answer at once with an empty list.
+// Stand-in for the Swrve analytics SDK component: no network, so events go nowhere, nothing is
+// loaded or saved and the A/B user resources never arrive.
+#pragma warning disable 0067 // the event is never raised here
 using System;
 using UnityEngine;
 
@@ -12,9 +13,9 @@ public class SwrveComponent : MonoBehaviour
 
     public event Action ABUserResourcesRecived;
 
-    public string AbTestId { get; private set; }
-    public string AbTestResult { get; private set; }
-    public string AbUserResourcesResult { get; private set; }
+    public string AbTestId { get; }
+    public string AbTestResult { get; }
+    public string AbUserResourcesResult { get; }
 
     public void ApplySettings()
     {
@@ -62,8 +63,5 @@ public class SwrveComponent : MonoBehaviour
 
     public void Swrve_GetABUserResources(string userId)
     {
-        AbUserResourcesResult = "[]";
-        if (ABUserResourcesRecived != null)
-            ABUserResourcesRecived();
     }
 }

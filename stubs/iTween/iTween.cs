@@ -1,6 +1,5 @@
 // Stand-in for the iTween library: MoveTo, ScaleTo and ValueTo add a tween component to the target
-// that, after "delay" seconds, moves it ("x"/"y"/"z", world space unless "islocal"), scales it
-// ("x"/"y"/"z") or counts "from" to "to" (sent each frame as the "onupdate" message) over "time"
+// that, after "delay" seconds, moves it in world space ("x"/"y"), scales it ("x") or counts "from" to "to" (sent each frame as the "onupdate" message) over "time"
 // seconds of game time, then sends "oncomplete" (with "oncompleteparams") to "oncompletetarget" or
 // the target. Every ease type runs linearly.
 using System;
@@ -25,12 +24,11 @@ public class iTween : MonoBehaviour
     private Vector3 _from;
     private Vector3 _to;
 
-    // Keys are matched without regard to case, as iTween does ("easeType" and "easetype").
     public static Hashtable Hash(params object[] args)
     {
         var hash = new Hashtable();
         for (int i = 0; i + 1 < args.Length; i += 2)
-            hash[((string)args[i]).ToLowerInvariant()] = args[i + 1];
+            hash[args[i]] = args[i + 1];
         return hash;
     }
 
@@ -66,13 +64,8 @@ public class iTween : MonoBehaviour
         iTween tween = target.AddComponent<iTween>();
         tween._args = args;
         tween._kind = kind;
-        tween._time = args.Contains("time") ? Convert.ToSingle(args["time"]) : 1f;
+        tween._time = Convert.ToSingle(args["time"]);
         tween._delay = args.Contains("delay") ? Convert.ToSingle(args["delay"]) : 0f;
-    }
-
-    private bool IsLocal
-    {
-        get { return _args.Contains("islocal") && (bool)_args["islocal"]; }
     }
 
     private void Update()
@@ -85,17 +78,15 @@ public class iTween : MonoBehaviour
         float t = _time > 0f ? Mathf.Clamp01((_elapsed - _delay) / _time) : 1f;
         Vector3 v = _from + (_to - _from) * t;
         if (_kind == "value")
-            Send("onupdate", "onupdatetarget", v.x);
+            Send("onupdate", v.x);
         else if (_kind == "scale")
             transform.localScale = v;
-        else if (IsLocal)
-            transform.localPosition = v;
         else
             transform.position = v;
         if (t >= 1f)
         {
             Destroy(this);
-            Send("oncomplete", "oncompletetarget", _args["oncompleteparams"]);
+            Send("oncomplete", _args["oncompleteparams"]);
         }
     }
 
@@ -109,21 +100,19 @@ public class iTween : MonoBehaviour
             _to = new Vector3(Convert.ToSingle(_args["to"]), 0f, 0f);
             return;
         }
-        _from = _kind == "scale" ? transform.localScale : IsLocal ? transform.localPosition : transform.position;
+        _from = _kind == "scale" ? transform.localScale : transform.position;
         _to = _from;
         if (_args.Contains("x"))
             _to.x = Convert.ToSingle(_args["x"]);
         if (_args.Contains("y"))
             _to.y = Convert.ToSingle(_args["y"]);
-        if (_args.Contains("z"))
-            _to.z = Convert.ToSingle(_args["z"]);
     }
 
-    private void Send(string messageKey, string targetKey, object value)
+    private void Send(string messageKey, object value)
     {
         if (!_args.Contains(messageKey))
             return;
-        GameObject target = _args.Contains(targetKey) ? (GameObject)_args[targetKey] : gameObject;
+        GameObject target = _args.Contains("oncompletetarget") ? (GameObject)_args["oncompletetarget"] : gameObject;
         if (value != null)
             target.SendMessage((string)_args[messageKey], value, SendMessageOptions.DontRequireReceiver);
         else
