@@ -105,10 +105,10 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
     }
 
-    // No touches, buttons or keys unless a host feeds them.
+    // No touches, buttons or keys: the host feeds no input.
     public static class Input
     {
         public static Touch[] touches { get { return new Touch[0]; } }
@@ -129,29 +129,29 @@ namespace UnityEngine
 
         public static bool isDebugBuild { get { return false; } }
 
-        public static void Log(object message, Object context = null)
+        public static void Log(object message)
         {
             Console.WriteLine(message);
         }
 
-        public static void LogWarning(object message, Object context = null)
+        public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);
         }
 
-        public static void LogError(object message, Object context = null)
+        public static void LogError(object message)
         {
             ErrorCount++;
             Console.WriteLine("Error: " + message);
         }
 
-        public static void LogException(Exception exception, Object context = null)
+        public static void LogException(Exception exception)
         {
             ExceptionCount++;
             Console.WriteLine("Exception: " + exception);
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
         }
     }
@@ -172,17 +172,12 @@ namespace UnityEngine
     // extension; PNG images load as textures, other files as text assets.
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
-            return Load(path, typeof(T)) as T;
+            return Load(path) as T;
         }
 
-        private static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path)
         {
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string folder = Path.GetDirectoryName(full);
@@ -197,16 +192,13 @@ namespace UnityEngine
                     continue;
                 }
                 byte[] data = File.ReadAllBytes(file);
-                Object asset = Path.GetExtension(file).ToLowerInvariant() == ".png" ? new Texture2D(2, 2) : (Object)new TextAsset(data);
-                if (asset is Texture2D)
+                if (Path.GetExtension(file).ToLowerInvariant() != ".png")
                 {
-                    ((Texture2D)asset).LoadImage(data);
+                    return new TextAsset(data);
                 }
-                if (systemTypeInstance.IsInstanceOfType(asset))
-                {
-                    asset.name = Path.GetFileName(full);
-                    return asset;
-                }
+                Texture2D texture = new Texture2D(2, 2);
+                texture.LoadImage(data);
+                return texture;
             }
             return null;
         }

@@ -52,7 +52,13 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            SendToActive("OnApplicationQuit");
+            foreach (MonoBehaviour b in Behaviours.ToArray())
+            {
+                if (b._awoken && !b._destroyed && b.gameObject.activeInHierarchy)
+                {
+                    Invoke(b, "OnApplicationQuit");
+                }
+            }
         }
 
         // Forgets every live object (they compare equal to null afterwards), the time and what
@@ -83,17 +89,6 @@ namespace UnityEngine
                 if (b._started && b.isActiveAndEnabled)
                 {
                     Invoke(b, message);
-                }
-            }
-        }
-
-        private static void SendToActive(string message, params object[] args)
-        {
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-            {
-                if (b._awoken && !b._destroyed && b.gameObject.activeInHierarchy)
-                {
-                    Invoke(b, message, args);
                 }
             }
         }
@@ -140,10 +135,10 @@ namespace UnityEngine
         }
 
         // Calls a message as the engine does: a missing method is no error, an exception is logged.
-        internal static object Invoke(object target, string name, params object[] args)
+        internal static object Invoke(object target, string name)
         {
-            MethodInfo method = FindMethod(target.GetType(), name, args.Length);
-            return method == null ? null : Call(method, target, args);
+            MethodInfo method = FindMethod(target.GetType(), name, 0);
+            return method == null ? null : Call(method, target, new object[0]);
         }
 
         private static object Call(MethodInfo method, object target, object[] args)
@@ -159,20 +154,17 @@ namespace UnityEngine
             }
         }
 
-        internal static bool SendWithOptionalArgument(object target, string name, object value)
+        internal static void SendWithOptionalArgument(object target, string name, object value)
         {
             MethodInfo method = FindMethod(target.GetType(), name, 1);
             if (method != null)
             {
                 Call(method, target, new[] { value });
-                return true;
             }
-            method = FindMethod(target.GetType(), name, 0);
-            if (method != null)
+            else
             {
-                Call(method, target, new object[0]);
+                Invoke(target, name);
             }
-            return method != null;
         }
 
         // A new component: serialized arrays and lists are never null, as with the engine.
@@ -281,11 +273,6 @@ namespace UnityEngine
             }
             GameObject go = obj as GameObject;
             Component component = obj as Component;
-            if (component is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted.");
-                return;
-            }
             if (component != null)
             {
                 if (component is Behaviour && ((Behaviour)component).isActiveAndEnabled)

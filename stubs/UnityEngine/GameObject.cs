@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 
@@ -14,21 +13,14 @@ namespace UnityEngine
     {
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
-        private string _name;
 
         public string tag = "Untagged";
 
         public GameObject(string name)
         {
-            _name = name;
+            this.name = name;
             AddComponentSilently(typeof(Transform));
             EngineLoop.Objects.Add(this);
-        }
-
-        public override string name
-        {
-            get { return _name; }
-            set { _name = value; }
         }
 
         public Transform transform { get { return (Transform)_components[0]; } }
@@ -152,43 +144,20 @@ namespace UnityEngine
         }
 
         // Calls the named method, at any access level, on every behaviour of this object.
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = false;
             foreach (Component c in _components.ToArray())
             {
-                received |= c is MonoBehaviour && EngineLoop.SendWithOptionalArgument(c, methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                if (c is MonoBehaviour)
+                {
+                    EngineLoop.SendWithOptionalArgument(c, methodName, value);
+                }
             }
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        // The name may be a path of names separated by "/", matched from the object upwards.
         public static GameObject Find(string name)
         {
-            string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject go in EngineLoop.Objects)
-            {
-                Transform t = go.transform;
-                int i = parts.Length - 1;
-                while (i >= 0 && t != null && t.name == parts[i])
-                {
-                    t = t._parent;
-                    i--;
-                }
-                if (i < 0 && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
+            return EngineLoop.Objects.Find(go => go.name == name && go.activeInHierarchy);
         }
     }
 }

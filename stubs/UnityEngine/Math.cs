@@ -19,7 +19,6 @@ namespace UnityEngine
         public static Vector2 right { get { return new Vector2(1, 0); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
@@ -41,14 +40,8 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-
-        public override bool Equals(object other) { return other is Vector2 && this == (Vector2)other; }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3
@@ -97,7 +90,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     public struct Quaternion
@@ -192,7 +184,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Color && this == (Color)other; }
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public struct Color32
@@ -214,7 +205,6 @@ namespace UnityEngine
 
         public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-        public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
     }
 
     public struct Rect
@@ -235,7 +225,6 @@ namespace UnityEngine
         public float xMin { get { return x; } }
         public float xMax { get { return x + width; } }
         public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-        public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
     }
 
     public struct Ray
@@ -327,17 +316,15 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random _random = new System.Random();
-        private static int _seed;
 
         public static int seed
         {
-            get { return _seed; }
-            set { _seed = value; _random = new System.Random(value); }
+            set { _random = new System.Random(value); }
         }
 
         public static float value { get { return (float)_random.NextDouble(); } }
 
-        // The maximum is exclusive for ints (unless it equals the minimum) and inclusive for floats.
+        // The maximum is exclusive (an int range whose maximum equals its minimum gives the minimum).
         public static int Range(int min, int max) { return min < max ? _random.Next(min, max) : min; }
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
     }

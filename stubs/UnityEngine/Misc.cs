@@ -73,6 +73,7 @@ namespace UnityEngine
             return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), transform.rotation * Vector3.forward);
         }
 
+        // Nothing is rendered, so what the game shoots through a camera comes out blank.
         public void Render()
         {
         }
@@ -158,9 +159,8 @@ namespace UnityEngine
     {
         public bool isPlaying { get { return false; } }
 
-        public bool Play()
+        public void Play()
         {
-            return false;
         }
 
         public void Stop()

@@ -23,9 +23,9 @@ namespace UnityEngine
             return StartCoroutine(routine, null);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
+        public Coroutine StartCoroutine(string methodName)
         {
-            object routine = value == null ? EngineLoop.Invoke(this, methodName) : EngineLoop.Invoke(this, methodName, value);
+            object routine = EngineLoop.Invoke(this, methodName);
             return routine is IEnumerator ? StartCoroutine((IEnumerator)routine, methodName) : null;
         }
 

@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object other) { return other is Object ? this == (Object)other : other == null && IsNull(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -38,7 +37,7 @@ namespace UnityEngine
         // Destroy ends the object after the current frame's updates; DestroyImmediate ends it now.
         public static void Destroy(Object obj)
         {
-            if (obj)
+            if (obj != null)
             {
                 EngineLoop.PendingDestroys.Add(obj);
             }
@@ -56,7 +55,7 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj)
         {
-            if (obj)
+            if (obj != null)
             {
                 EngineLoop.DestroyNow(obj);
             }
@@ -81,13 +80,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
-            if (source == null)
-            {
-                Object copy = original is Material ? new Material((Material)original) : (Object)Copy(original, null, true);
-                copy._destroyed = false;
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             // The copy of a hierarchy is built first, its fields copied with references inside the
             // hierarchy mapped to the copies, and only then do its components wake up.
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -158,19 +151,18 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))
             {
-                f.SetValue(target, Copy(f.GetValue(source), map, false));
+                f.SetValue(target, Copy(f.GetValue(source), map));
             }
         }
 
-        private static readonly MethodInfo MemberwiseCloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-
-        private static object Copy(object value, Dictionary<Object, Object> map, bool force)
+        // References into the copied hierarchy point at the copies; arrays and lists are new.
+        private static object Copy(object value, Dictionary<Object, Object> map)
         {
             Object obj = value as Object;
-            if (obj != null && !force)
+            if (obj != null)
             {
                 Object mapped;
-                return map != null && map.TryGetValue(obj, out mapped) ? mapped : value;
+                return map.TryGetValue(obj, out mapped) ? mapped : value;
             }
             if (value is Array)
             {
@@ -178,7 +170,7 @@ namespace UnityEngine
                 Array array = Array.CreateInstance(value.GetType().GetElementType(), source.Length);
                 for (int i = 0; i < source.Length; i++)
                 {
-                    array.SetValue(Copy(source.GetValue(i), map, false), i);
+                    array.SetValue(Copy(source.GetValue(i), map), i);
                 }
                 return array;
             }
@@ -187,19 +179,9 @@ namespace UnityEngine
                 IList list = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in (IList)value)
                 {
-                    list.Add(Copy(item, map, false));
+                    list.Add(Copy(item, map));
                 }
                 return list;
-            }
-            // The engine's own assets are copied whole; the game's [Serializable] classes are
-            // made anew and get their serialized fields.
-            Type type = value == null ? null : value.GetType();
-            if (force || (type != null && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly == typeof(Object).Assembly))
-            {
-                bool made = !force && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
-                object copy = made ? Activator.CreateInstance(type, true) : MemberwiseCloneMethod.Invoke(value, null);
-                CopyFields(value, copy, map);
-                return copy;
             }
             return value;
         }

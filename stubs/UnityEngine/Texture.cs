@@ -97,13 +97,9 @@ namespace UnityEngine
         }
 
         // Copies a rectangle of the active render texture to (destX, destY).
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        public void ReadPixels(Rect source, int destX, int destY)
         {
             RenderTexture from = RenderTexture.active;
-            if (from == null)
-            {
-                return;
-            }
             for (int y = 0; y < (int)source.height; y++)
             {
                 for (int x = 0; x < (int)source.width; x++)
@@ -180,22 +176,19 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
         private readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 
+        // No shader effects are drawn, so the shader is not kept.
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
-            name = source.name;
             mainTextureScale = source.mainTextureScale;
             mainTextureOffset = source.mainTextureOffset;
             _colors = new Dictionary<string, Color>(source._colors);
             _textures = new Dictionary<string, Texture>(source._textures);
         }
 
-        public Shader shader { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public Vector2 mainTextureOffset { get; set; } = Vector2.zero;
 
@@ -213,12 +206,10 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) { _colors[propertyName] = value; }
         public void SetTexture(string propertyName, Texture value) { _textures[propertyName] = value; }
+        // The callers offset the main texture ("_MainTex").
         public void SetTextureOffset(string propertyName, Vector2 offset)
         {
-            if (propertyName == "_MainTex")
-            {
-                mainTextureOffset = offset;
-            }
+            mainTextureOffset = offset;
         }
 
 
@@ -249,7 +240,7 @@ namespace UnityEngine
             Blit(source, RenderTexture.active, mat);
         }
 
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
+        public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
             RenderTexture.active = dest;
             Texture from = source ?? (mat != null ? mat.mainTexture : null);
@@ -278,12 +269,10 @@ namespace UnityEngine
 
     public static class GL
     {
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f)
+        // The callers clear the colour of the active render texture.
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
         {
-            if (clearColor && RenderTexture.active != null)
-            {
-                Array.Fill(RenderTexture.active._pixels, (Color32)backgroundColor);
-            }
+            Array.Fill(RenderTexture.active._pixels, (Color32)backgroundColor);
         }
     }
 }

@@ -113,9 +113,6 @@ public class iTween : MonoBehaviour
         if (!_args.Contains(messageKey))
             return;
         GameObject target = _args.Contains("oncompletetarget") ? (GameObject)_args["oncompletetarget"] : gameObject;
-        if (value != null)
-            target.SendMessage((string)_args[messageKey], value, SendMessageOptions.DontRequireReceiver);
-        else
-            target.SendMessage((string)_args[messageKey], SendMessageOptions.DontRequireReceiver);
+        target.SendMessage((string)_args[messageKey], value, SendMessageOptions.DontRequireReceiver);
     }
 }
