@@ -76,6 +76,7 @@ public static class DiskTools
     public static void SaveTextureToFile(Texture2D texture, string name)
     {
         string path = GeneratedContentDirectory + name + ".png";
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllBytes(path, texture.EncodeToPNG());
     }
 

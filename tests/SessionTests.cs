@@ -364,5 +364,21 @@ public class SessionTests
         Assert.Contains("\"" + basics.StoreProductID + "\",\"published\",\"managed_by_android\",\"false\",\"en_US; Basics; Basics\",\"true\",\"1000000\"", lines);
         Assert.DoesNotContain(lines, l => l.Contains("Copy"));
         Assert.Equal(1, Debug.ErrorCount);
+
+        // The loader scene's renderer rebuilds every model's thumbnail and every decoration's preview.
+#pragma warning disable CS0618 // the renderer is a build tool, marked obsolete for the game
+        PreviewsRenderer renderer = TestGame.Create<PreviewsRenderer>();
+#pragma warning restore CS0618
+        IEnumerator run = renderer.Run();
+        while (run.MoveNext())
+        {
+        }
+        renderer.GenerateDecorationsPreviews();
+        AppModel model = AppModel.Instance;
+        Assert.All(model.ClothesModelManager.GetClothesModels(false),
+            m => Assert.True(File.Exists(DiskTools.GeneratedContentDirectory + m.ThumbnailImage.ImageName + ".png"), m.ThumbnailImage.ImageName));
+        Assert.All(model.DecorationsManager.AllDecorations,
+            d => Assert.True(File.Exists(DiskTools.GeneratedContentDirectory + d.Image.ImageName + ".png"), d.Image.ImageName));
+        Assert.Equal(0, Debug.ExceptionCount);
     }
 }
