@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using Fashion;
@@ -321,10 +322,16 @@ public class AppModel
 
 
 						// Deserialize must run before the increment because it overwrites
-						// SessionsCount from the save. If it throws, the increment, goal setup and
-						// package and client updates below are all skipped, and the step's catch
-						// only logs.
-						bool saveExists = Deserialize ();
+						// SessionsCount from the save. A save that fails to load is logged and
+						// counts as absent, so the increment, goal setup and package and client
+						// updates below still run.
+						bool saveExists = false;
+						try {
+								saveExists = Deserialize ();
+						}
+						catch (Exception e) {
+								Debug.LogException (e);
+						}
 						SessionsCount++;
 						// Goals are set up fresh for a new player or for saves from 1003 and
 						// earlier. Saves without "appVersion" count as 1002, so they land here
@@ -368,7 +375,7 @@ public class AppModel
 						{ "formatVersion", _formatVersion },
 						{ "appVersion", AppVersion },
 						{ "sessionsCount", SessionsCount},
-						{ "firstLaunchTime", FirstLaunchTime.ToString()},
+						{ "firstLaunchTime", FirstLaunchTime.ToString(CultureInfo.InvariantCulture)},
 						{ "ingameTime", IngameTime.ToString()},
 						{ "playerProgress", _playerProgress.Serialize () }, 
 						{ "models", _clothesModelManager.Serialize () },
@@ -421,13 +428,13 @@ public class AppModel
 								if( saveData.ContainsKey( "sessionsCount" ) )
 										SessionsCount = (Int32)saveData["sessionsCount"];
 
-				                // Both times are stored with ToString and read back with Parse, so
-				                // the text format follows the current culture in both directions.
+				                // Both times are stored and read back in the invariant culture, so a
+				                // save reads the same whatever the device's locale.
 				                if (saveData.ContainsKey ("firstLaunchTime"))
-				                        FirstLaunchTime = DateTime.Parse ((string)saveData["firstLaunchTime"]);	
+				                        FirstLaunchTime = DateTime.Parse ((string)saveData["firstLaunchTime"], CultureInfo.InvariantCulture);	
 			                		
 								if( saveData.ContainsKey( "ingameTime" ) )
-										IngameTime = TimeSpan.Parse( (string)saveData["ingameTime"] );
+										IngameTime = TimeSpan.Parse( (string)saveData["ingameTime"], CultureInfo.InvariantCulture );
 
 								// Each key that is absent leaves that subsystem with its freshly
 								// constructed state.

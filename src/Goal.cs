@@ -112,7 +112,7 @@ public abstract class Goal
     _fractionCompletedRequiredForRandomization = 0.0;
     if (dict.ContainsKey("fractionCompletedRequiredForRandomization"))
     {
-      _fractionCompletedRequiredForRandomization = (double)dict["fractionCompletedRequiredForRandomization"];
+      _fractionCompletedRequiredForRandomization = Convert.ToDouble(dict["fractionCompletedRequiredForRandomization"]);
     }
     Uid = 0;
     if (dict.ContainsKey("uid"))

@@ -71,6 +71,10 @@ public class GoalsManager : IPlistSerializable
     UnityEngine.Debug.Log("Setup Goal type "+goalTerm);
     // -1 means no config goal used yet, so the next goal is the first in the usual list.
     _latestCompletedGoalIndex[goalTerm] = -1;
+    if (_currentGoals[goalTerm] != null)
+    {
+      _currentGoals[goalTerm].Unsubscribe();
+    }
     _currentGoals[goalTerm] = null;
     ReplaceCompletedGoalByNewOrCreate(goalTerm);
   }
@@ -129,7 +133,7 @@ public class GoalsManager : IPlistSerializable
       {
         goal.Unsubscribe();
       }
-      // A type CreateGoal does not know leaves this term null.
+      // A type CreateGoal does not know is replaced by a random goal, so the term is not left null.
       goal = CreateGoal((string)data["type"], term);
       if (goal != null)
       {
@@ -138,6 +142,10 @@ public class GoalsManager : IPlistSerializable
         goal.OnSkipped += OnGoalSkipped;
       }
       _currentGoals[term] = goal;
+      if (goal == null)
+      {
+        CreateNextGoalWithTerm(term, true);
+      }
     }
     else
     {
@@ -190,10 +198,9 @@ public class GoalsManager : IPlistSerializable
     // The random list is used when forced or when every usual goal for the term has been used.
     if (forcedRandom || _latestCompletedGoalIndex[term] + 1 >= _usualGoalsConfig[term].Count)
     {
-      System.Random rand = new System.Random();
-      // Next's upper bound is exclusive and this subtracts 1, so the last random entry is never
-      // picked and a one-entry list always gives index 0.
-      int randGoalIndex = rand.Next(_ranmdomGoalsConfig[term].Count - 1);
+      // Range's upper bound is exclusive, so every random entry can be picked. The engine's
+      // generator goes on between calls, so a retry draws again.
+      int randGoalIndex = UnityEngine.Random.Range(0, _ranmdomGoalsConfig[term].Count);
       goal = CreateGoalFromDictionary(_ranmdomGoalsConfig[term][randGoalIndex] as Dictionary<string, object>, true, term);
     }
     else
@@ -252,9 +259,9 @@ public class GoalsManager : IPlistSerializable
       goal.PrintToDebugLog();
       goal = null;
     }
-    // Subscribes before the Supported check, so an unsupported goal is returned as null while
-    // still listening.
-    if (goal != null)
+    // Only a supported goal is subscribed, so the null returned for an unsupported one listens to
+    // nothing.
+    if (goal != null && goal.Supported)
     {
       goal.Subscribe();
     }

@@ -46,19 +46,19 @@ public class LevelUpGoal : Goal
 			return false;
 		}
 		
-		int expToLevelUp         = balance.ExpToLevelUp[progress.Level];
-		int expToLastLevelUp     = balance.ExpToLevelUp[progress.Level - 1];
-		// Share of the current level's span still unearned, from 1.0 just after levelling down to
-		// 0.0 at the threshold.
-		double fractionLeftToEarn = (double)(expToLevelUp - progress.Experience) / (double)(expToLevelUp - expToLastLevelUp);
+		int expToLevelUp         = balance.ExpToLevelUp[progress.Level - 1];
+		int expEarnedInLevel     = progress.GetCurrentLevelExpirience();
+		// Share of the current level's per-level amount already earned, from 0.0 at its start
+		// towards 1.0 at the level-up; e.g. 80 of a 100-point level gives 0.8.
+		double fractionCompleted = (double)expEarnedInLevel / (double)expToLevelUp;
 		
-		// A threshold of 1.0 or more could only pass at the very start of a level, so it is reset
-		// to 0.0, which always passes.
+		// A threshold of 1.0 or more could never pass, since the level is gained on reaching it, so
+		// it is reset to 0.0, which always passes.
 		if (_fractionCompletedRequiredForRandomization >= 1.0)
 		{
 			_fractionCompletedRequiredForRandomization = 0.0;
 		}
-		return fractionLeftToEarn >= _fractionCompletedRequiredForRandomization;
+		return fractionCompleted >= _fractionCompletedRequiredForRandomization;
 	}
 
 	public override void SetupRandomElements()

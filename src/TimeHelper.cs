@@ -12,8 +12,8 @@ public static class TimeHelper
     {
         get
         {
-            // Uses local time, so the result includes the device's UTC offset.
-            return DateTime.Now.Subtract(_epoch).TotalSeconds;
+            // Uses UTC, so the result does not depend on the device's time zone.
+            return DateTime.UtcNow.Subtract(_epoch).TotalSeconds;
         }
     }
 }

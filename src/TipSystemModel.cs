@@ -51,8 +51,7 @@ public class TipSystemModel
 				texts.Add(t);
 			}
 			string tipLine = string.Empty;
-			// Several texts are each joined with a leading ", ", so ["a","b"] gives ", a, b" and
-			// the line starts with the separator.
+			// Several texts are joined with ", ", so ["a","b"] gives "a, b".
 			if(texts.Count == 1)
 			{
 				tipLine = texts[0];
@@ -61,7 +60,7 @@ public class TipSystemModel
 			{
 				foreach(string t in texts)
 				{
-					tipLine += ", " + t;
+					tipLine += (tipLine.Length == 0 ? "" : ", ") + t;
 				}
 			}
 

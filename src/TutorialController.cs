@@ -56,6 +56,9 @@ public class TutorialController : MonoBehaviour
 		LevelUpUI.Instance.onLevelUp -= OnLevelUp;
 		StudioScreen.onComissionRequest -= OnSpecialRequest;
 		AppModel.Instance.ClientsManager.OnMeetSecondClient -= OnSwipingTutorial;
+		App.UI.ScreensManager.ScreenFocused -= OnFirstScratch;
+		App.UI.ScreensManager.ScreenFocused -= OnScreenFocused;
+		App.UI.ScreensManager.onScreenUnfocused -= OnScreenUnfocused;
 	}
 	
 	/// <summary>
@@ -271,7 +274,7 @@ public class TutorialController : MonoBehaviour
 	
 	/// <summary>
 	/// StopAllCoroutines also ends a pending WaitForTap or tip. ScreenFocused and onScreenUnfocused
-	/// are removed only here, so they stay subscribed for the whole tutorial.
+	/// are removed here or on destroy, so they stay subscribed for the whole tutorial.
 	/// </summary>
 	private void FinishSteps()
 	{
@@ -289,7 +292,7 @@ public class TutorialController : MonoBehaviour
 	
 	/// <summary>
 	/// WaitForTap is stopped while the popup is open. Without that, the tap that dismisses the
-	/// popup could finish the step.
+	/// popup could finish the step. Cancelling starts it again only for a ScreenTap step.
 	/// </summary>
 	private void OnSkip(Button button)
 	{
@@ -299,7 +302,10 @@ public class TutorialController : MonoBehaviour
 		{
 			Button.ResetDisabledGloballyButtons();
 			Button.DisableAllButtonsExcept(GetActiveButtonsTagsList());
-			StartCoroutine("WaitForTap");
+			if(_currentStep.FinishCondition == Tutorial.FinishConditionType.ScreenTap)
+			{
+				StartCoroutine("WaitForTap");
+			}
 		},
 		delegate()
 		{

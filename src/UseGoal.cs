@@ -63,9 +63,9 @@ public class UseGoal : Goal{
 					QuantityCompleted++;
 				}
 			}
-			// Passing 0 re-checks the tally already added above without adding more.
-			base.TestForComplete(0);
 		}
+		// Passing 0 re-checks the tally already added above without adding more.
+		base.TestForComplete(0);
 	}
 	
 	public override void SetupRandomElements()
@@ -105,8 +105,8 @@ public class UseGoal : Goal{
 			}
 			ClothesDecoration randomDec = null;
 			// Items with no image are skipped. Once the unused pool is empty it draws from every
-			// item; if none has an image or the list is empty, this loop never ends.
-			do
+			// item; if none has an image or the list is empty, no tag is added.
+			while (randomDec == null && allDeco.Exists(item => item.Image != null))
 			{
 				if (decsToUse.Count > 0)
 				{
@@ -137,7 +137,7 @@ public class UseGoal : Goal{
 						continue;
 					}
 				}
-			} while (randomDec == null);
+			}
 			if (randomDec != null)
 			{
 				AddSecondaryTag(randomDec.Name);
@@ -165,7 +165,7 @@ public class UseGoal : Goal{
 			
 			// Same picking as for decorations, checking ThumbnailImage instead of Image.
 			ClothesMaterial randomMat = null;
-			do
+			while (randomMat == null && allMaterials.Exists(item => item.ThumbnailImage != null))
 			{
 				if (matsToUse.Count > 0)
 				{
@@ -196,7 +196,7 @@ public class UseGoal : Goal{
 						continue;
 					}
 				}
-			} while (randomMat == null);
+			}
 			if (randomMat != null)
 			{
 				AddSecondaryTag(randomMat.Name);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Fashion;
 using UnityEngine;
 using Xunit;
@@ -78,6 +79,7 @@ public class ProgressTests
         TestGame.LoadWithApp();
         GoalsManager goals = Model.GoalsManager;
         PlayerProgress player = Model.PlayerProgress;
+        goals.Setup();
         Goal design = goals.CurrentGoals.Single(g => g.Term == GoalTerm.MediumTerm);
         Assert.IsType<DesignNewPiecesGoal>(design);
         List<Goal> completed = new List<Goal>();
@@ -122,6 +124,49 @@ public class ProgressTests
         Assert.Same(levelUp, skipped);
         Assert.True(levelUp.Completed);
         Assert.Equal(0, player.GiftCards);
+
+        // Any entry of a random list may be drawn, and a share given as a whole number is read.
+        Func<string, string, object, int, Dictionary<string, object>> entry = (type, tag, share, uid) => new Dictionary<string, object>
+        {
+            { "type", type }, { "rewardType", "gc" }, { "rewardAmount", 1 }, { "quantity", 1 }, { "baseSkipCost", 1 },
+            { "primaryTag", tag }, { "secondaryTags", "" }, { "fractionCompletedRequiredForRandomization", share }, { "uid", uid }
+        };
+        TestGame.Get<Dictionary<GoalTerm, List<object>>>(goals, "_ranmdomGoalsConfig")[GoalTerm.ShortTerm] =
+            new List<object> { entry("LevelUp", "", 1, 1), entry("LevelUp", "", 1, 2) };
+        HashSet<int> drawn = new HashSet<int>();
+        for (int i = 0; i < 40; i++)
+        {
+            TestGame.Send(goals, "CreateNextGoalWithTerm", GoalTerm.ShortTerm, true);
+            drawn.Add(goals.CurrentGoals.Single(g => g.Term == GoalTerm.ShortTerm).Uid);
+        }
+        Assert.Equal(new[] { 1, 2 }, drawn.OrderBy(u => u));
+
+        // A random level-up goal needs its share of the current level earned: level 2 takes 100.
+        LevelUpGoal half = new LevelUpGoal();
+        half.InitFromDictionary(entry("LevelUp", "", 0.5, 3), true);
+        TestGame.Set(player, "_level", 2);
+        TestGame.Set(player, "_experience", 50 + 20);
+        Assert.False(half.PreconditionsMetForRandomization());
+        TestGame.Set(player, "_experience", 50 + 80);
+        Assert.True(half.PreconditionsMetForRandomization());
+
+        // A use goal without a named material counts every material used.
+        UseGoal filler = new UseGoal();
+        filler.InitFromDictionary(entry("Use", "Material", 0.0, 4), false);
+        DesignedClothesItem piece = TestGame.Design();
+        piece.MaterialsUsed.Add(Model.MaterialsManager.GetEditableMaterials()[0]);
+        filler.TestForDesignGoalComplete(piece, null);
+        Assert.True(filler.Completed);
+
+        // Without an image to show, a random use goal names nothing instead of drawing forever.
+        Model.DecorationsManager.GetEditableDecorations().ForEach(d => d.Image = null);
+        Model.MaterialsManager.GetEditableMaterials().ForEach(m => m.ThumbnailImage = null);
+        foreach (string tag in new[] { "Decoration", "Material" })
+        {
+            UseGoal use = new UseGoal();
+            use.InitFromDictionary(entry("Use", tag, 0.0, 5), true);
+            Assert.True(Task.Run(use.SetupRandomElements).Wait(5000));
+        }
     }
 
     [Fact]
@@ -146,6 +191,20 @@ public class ProgressTests
         Assert.InRange(bonus.TimeToNextRun, 14399, 14400);
         bonus.EndCycle();
         Assert.InRange(bonus.TimeToNextRun, 15, 16);
+
+        // Epoch seconds are UTC whatever the device's time zone.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.InRange(TimeHelper.epochTime - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0, -1, 1);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
 
         List<ScratchReward> rewards = bonus.GetRewards().ToList();
         Assert.Same(bonus.GetGrandPrize(), rewards.Single(r => r.IsGrand));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -99,9 +100,16 @@ public class SessionTests
         AppModel model = AppModel.Instance;
         Assert.False(model.Deserialize());
         model.PlayerProgress.AddCash(234);
+        // The save is read on a device whose locale has changed since it was written.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        TestGame.Set(model, "<FirstLaunchTime>k__BackingField", new DateTime(2024, 1, 13, 10, 0, 0));
         model.Serialize();
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         int sessions = model.SessionsCount;
         Dictionary<string, object> save = ReadSave();
+        // A goal type that the game no longer knows is replaced.
+        ((Dictionary<string, object>)((Dictionary<string, object>)save["goals"])["short-term"])["type"] = "CreateOutfit";
         List<object> clients = (List<object>)((Dictionary<string, object>)save["clients"])["clients"];
         foreach (Dictionary<string, object> client in clients)
         {
@@ -115,6 +123,8 @@ public class SessionTests
         Assert.False(model.SerializationError);
         Assert.Equal(1234, model.PlayerProgress.Cash);
         Assert.Equal(sessions + 1, model.SessionsCount);
+        Assert.Equal(new DateTime(2024, 1, 13, 10, 0, 0), model.FirstLaunchTime);
+        Assert.DoesNotContain(null, model.GoalsManager.CurrentGoals);
         Assert.Equal(new[] { true, false, true }, model.ClientsManager.GetClients().Select(c => c.Met));
 
         string text = File.ReadAllText(DiskTools.SaveDataPath);
@@ -124,11 +134,14 @@ public class SessionTests
             TestGame.Load(freshData: false);
             Assert.True(model.SerializationError);
             Assert.Equal(1, Debug.ExceptionCount);
-            Assert.Equal(sessions + 1, model.SessionsCount);
+            // The rest of the step still runs: the session is counted and the goals are set up.
+            Assert.Equal(sessions + 2, model.SessionsCount);
+            Assert.DoesNotContain(null, model.GoalsManager.CurrentGoals);
         }
         finally
         {
             TestGame.Set(model, "<SerializationError>k__BackingField", false);
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
@@ -228,6 +241,24 @@ public class SessionTests
         tutorial.Skip();
         Assert.True(skipped && tutorial.IsFinished);
         Assert.False(tutorial.AdvanceStep());
+
+        // Skip, then "No", on a step that a screen finishes: no tap is waited for.
+        TestGame.LoadWithApp();
+        TestGame.Get<List<Button>>(typeof(Button), "_allButtons").Clear(); // the buttons of earlier tests
+        AppModel.Instance.Tutorial.AdvanceStep();
+        Assert.Equal(FinishConditionType.ScreenFocus, AppModel.Instance.Tutorial.CurrentStep.FinishCondition);
+        exSpriteFont label = new GameObject("Label").AddComponent<exSpriteFont>();
+        label.fontInfo = new exBitmapFont { charInfos = { new exBitmapFont.CharInfo { id = ' ', xadvance = 1 } } };
+        TutorialView view = TestGame.Create<TutorialView>("_messageLabel", label,
+            "_pointArrow", new GameObject("Arrow").transform, "_tapArrows", new GameObject("Tap"), "_dialog", new GameObject("Dialog"),
+            "_swipeView", TestGame.Create<SwipeTutorialView>("_hand", new GameObject("Hand").transform));
+        Button skip = TestGame.Create<Button>("_buttonTag", ButtonTag.Tutorial_Skip);
+        TestGame.Create<TutorialController>("_tutorialView", view, "_skipButton", skip);
+        EngineLoop.RunFrame();
+        TestGame.Click(skip);
+        BasicPopup.CurrentPopup.Close();
+        Assert.DoesNotContain(TestGame.Get<List<Coroutine>>(typeof(EngineLoop), "Coroutines"),
+            c => TestGame.Get<string>(c, "_methodName") == "WaitForTap" && !TestGame.Get<bool>(c, "_done"));
     }
 
     [Fact]

@@ -50,9 +50,9 @@ namespace Fashion
             data.Add("Name", Name);
             data.Add("Active", Active);
             data.Add("Unlocked", Unlocked);
-            // Written with the current culture's format and read back with DateTime.Parse, so a
-            // save can fail to parse if the culture changes.
-            data.Add("UnlockedTime", UnlockedTime.ToString());
+            // Written and read back in the invariant culture, so a save reads the same whatever the
+            // device's locale.
+            data.Add("UnlockedTime", UnlockedTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
             data.Add("PurchaseCost", PurchaseCost);
             return data;
         }
@@ -66,7 +66,7 @@ namespace Fashion
 
             if (data.ContainsKey("UnlockedTime")) 
             {
-                UnlockedTime = System.DateTime.Parse((string)data["UnlockedTime"]);
+                UnlockedTime = System.DateTime.Parse((string)data["UnlockedTime"], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (data.ContainsKey("PurchaseCost")) 

@@ -347,8 +347,9 @@ namespace Tutorial
                         Messages = new List<string>
                         {
                             string.Format("This is a special order.  For {0} {1} you can use this piece of premium content for one design.", commissionCost, giftCardsWord),
-                            string.Format("Doing a special order will give you {0} times the normal amount of SP and Coins.", commissionXPModifier),
-                            string.Format("Doing a special order will give you {0} times the normal amount of SP and {1} times the number of Coins", commissionXPModifier, commissionCoinModifier)
+                            commissionXPModifier == commissionCoinModifier
+                                ? string.Format("Doing a special order will give you {0} times the normal amount of SP and Coins.", commissionXPModifier)
+                                : string.Format("Doing a special order will give you {0} times the normal amount of SP and {1} times the number of Coins", commissionXPModifier, commissionCoinModifier)
                         }
                     }
                 },
@@ -503,9 +504,9 @@ namespace Tutorial
 
         public bool AdvanceStep()
         {
-            // Advancing from the last step raises OnTutorialCompleted before IsFinished is set, so
-            // handlers still read false. The index stays on the last step.
-            if (_currentStepIndex == _steps.Count-1)
+            // Advancing from the last step raises OnTutorialCompleted once, before IsFinished is set,
+            // so handlers still read false. The index stays on the last step.
+            if (_currentStepIndex == _steps.Count-1 && !IsFinished)
             {
                 if (OnTutorialCompleted != null)
                     OnTutorialCompleted();
