@@ -205,8 +205,9 @@ public class ConfirmClothesModelScreen : GenericScreen {
 	void ShowClothesPreview(Texture2D previewTexture) {
 
 		if(previewTexture == null){
-			_clothesModel.ThumbnailImage.GetTexture();
-			_largeThumbnail = _clothesModel.ThumbnailImage;
+			ClothesModel model = _clothesModel ?? _designedClothesItem.Model;
+			previewTexture = model.ThumbnailImage.GetTexture();
+			_largeThumbnail = model.ThumbnailImage;
 		}
 		
 		CustomSprite confirmScreenModelPreviewSprite = confirmScreenModelPreview.GetComponent<CustomSprite>();

@@ -97,7 +97,6 @@ public class Elevator : MonoBehaviour
 		// Subscribers are invoked without a null check, so this fails if nothing has subscribed.
 		// BoutiqueScreen subscribes in Start.
 		FloorChanged(_previousFloorNumber, _boutique.currentFloorNumber);
-		SetButtonsLocked(false);
 	}
 
 	/// <summary>
@@ -174,18 +173,19 @@ public class Elevator : MonoBehaviour
 				{
 					links[3].transform.position = new Vector3(Mathf.Lerp(_x, -_width - 100, _timer * animTime),
 						links[3].transform.position.y, links[3].transform.position.z);
-					// Exact float equality holds once Lerp's t reaches 1, which is after 0.5 s at
-					// animTime 2 because Lerp clamps t.
-					if (links[3].transform.position.x == -_width - 100)
+					// Lerp's t reaches 1 after 0.5 s at animTime 2; the small tolerance lets the bars
+					// count as out even if rounding keeps the Lerp off the target.
+					if (links[3].transform.position.x <= -_width - 100 + 0.005f)
 					{
 						_currentAnimation = CurrentAnimation.None;
 						_timer = 0;
 						_floorIsLoaded = false;
 						DeactivateAnimObjects();
-						// Invoked without a null check. The GUI is re-enabled only at the end of
-						// the whole animation.
+						// Invoked without a null check. The GUI and the arrows are re-enabled only
+						// at the end of the whole animation.
 						DoorOpened(_boutique.currentFloorNumber);
 						IsAnimationPlaying = false;
+						SetButtonsLocked(false);
 						App.UI.MainGuiManager.IsActive = true;
 					}
 				}

@@ -46,11 +46,11 @@ public class Grid : MonoBehaviour
             {
                 case LayoutMethod.Columns:
                     maxElementsInOrthogonalDirection = _maxColumns == 0 ? _elements.Count : _maxColumns;
-                    elementsInMainAxis = _elements.Count / maxElementsInOrthogonalDirection + (_elements.Count % maxElementsInOrthogonalDirection > 0 ? 1 : 0);
+                    elementsInMainAxis = maxElementsInOrthogonalDirection == 0 ? 0 : _elements.Count / maxElementsInOrthogonalDirection + (_elements.Count % maxElementsInOrthogonalDirection > 0 ? 1 : 0);
                     return new Vector2(_elementSize.x * maxElementsInOrthogonalDirection, _elementSize.y * elementsInMainAxis); 
                 case LayoutMethod.Rows:
                     maxElementsInOrthogonalDirection = _maxRows == 0 ? _elements.Count : _maxRows;
-                    elementsInMainAxis = _elements.Count / maxElementsInOrthogonalDirection + (_elements.Count % maxElementsInOrthogonalDirection > 0 ? 1 : 0);
+                    elementsInMainAxis = maxElementsInOrthogonalDirection == 0 ? 0 : _elements.Count / maxElementsInOrthogonalDirection + (_elements.Count % maxElementsInOrthogonalDirection > 0 ? 1 : 0);
                     return new Vector2(_elementSize.x * elementsInMainAxis, _elementSize.y * maxElementsInOrthogonalDirection); 
                 default:
                     Debug.LogError("Unsupported layout: " + _layoutMethod);
@@ -73,6 +73,8 @@ public class Grid : MonoBehaviour
     public void Init(GameObject elementPrefab, int elementsNumber, int maxRows, int maxColumns)
     {
 		Contract.NotNull (elementPrefab);
+        _maxRows = maxRows;
+        _maxColumns = maxColumns;
 
         for(int i = 0; i < elementsNumber; i++)
 		{

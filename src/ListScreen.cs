@@ -242,8 +242,13 @@ public class ListScreen : GenericScreen
 
     public void SetCategory(int categoryIndex)
     {
-		// For an empty category this shows a warning popup and leaves the screen unchanged.
-		if ( !CheckHaveItemsInCategory(categoryIndex) ) return;
+		// For an empty category this shows a warning popup, clears the preset index and leaves the
+		// screen unchanged.
+		if ( !CheckHaveItemsInCategory(categoryIndex) )
+		{
+			_currentCategoryIndex = -1;
+			return;
+		}
 		
 		_categoriesDraggableList.enabled = false;
         SelectCategory(categoryIndex);
@@ -682,6 +687,7 @@ public class ListScreen : GenericScreen
         // Both _currentCategoryIndex and _selectedModelIndex must be valid here. The rebuild
         // renames elements, so the suffixes stay contiguous after the removal.
         _listModel.Categories[_currentCategoryIndex].Items.RemoveAt(_selectedModelIndex);
+        _selectedModelIndex = -1;
 
         ClearElements();
         FillAndDrawSublist();
@@ -823,6 +829,11 @@ public class ListScreen : GenericScreen
 
     private void ShowProductionLevelsList()
     {
+        // Once a production level was picked the list is destroyed and is not shown again.
+        if (_productionDraggableList == null)
+        {
+            return;
+        }
         // The pointer follows the selected element's world x. If that element is outside the
         // camera rectangle, the list is hidden instead.
         float pointerPosition = _elementGrid.transform.GetChild(_selectedModelIndex).transform.position.x;

@@ -155,7 +155,7 @@ public class Loader : MonoBehaviour, ILoader
         }
 
         _progressbarFill.width = 0;
-        SetActiveLoaderPicture(0);
+        RefreshActiveLoaderPicture(true);
     }
 
 

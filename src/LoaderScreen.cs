@@ -78,9 +78,9 @@ public class LoaderScreen : MonoBehaviour
         }
         else
         {
-            // On other platforms the archive is unpacked only while the "Storefront1.0" folder is
-            // absent.
-            if (!Directory.Exists(DiskTools.AppDataPath + "Storefront1.0"))
+            // On other platforms the archive is unpacked until an unpacking has run to its end, which
+            // leaves the marker file beside the "Storefront1.0" folder.
+            if (!File.Exists(DiskTools.AppDataPath + "Storefront1.0.unzipped"))
             {
                 yield return StartCoroutine(Unzip());
             }
@@ -112,10 +112,12 @@ public class LoaderScreen : MonoBehaviour
 
         string expansionFileName = GetExpansionFileName();
 
-        // A missing archive is only logged. Loading then continues to AppInit.
+        // A missing archive records the error, so Loading stops before AppInit and the popup shows.
         if (!File.Exists(expansionFileName))
         {
             Debug.LogError("Expansion file not found!");
+            _error = "Expansion file not found!";
+            Error(_error);
             yield break;
         }
 
@@ -135,6 +137,7 @@ public class LoaderScreen : MonoBehaviour
             yield return null;
         }
 
+        File.WriteAllText(DiskTools.AppDataPath + "Storefront1.0.unzipped", string.Empty);
         _loaderScreen.IncrementInterval();
     }
 

@@ -46,6 +46,7 @@ public class Paginator : MonoBehaviour
             return;
         }
 
+        gameObject.SetActive(true);
         _pageCount = pageCount;
         _activePageNumber = activePageNumber;
         RefreshPaginator();

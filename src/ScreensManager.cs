@@ -245,7 +245,7 @@ public class ScreensManager : IScreensManager
 	{
 		App.UI.SlideMenu.IsBackgroundVisible = true;
 		Vector3 v = _groupCont.transform.position;
-		v.x += GlobalVars.itemWidth * 2 * _direction;
+		v.x -= GlobalVars.itemWidth * 2;
 		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, 0.5f, SlideComplete);
 		NeedToRemoveHiddenScreen = true;
 		GameObject.Find(GlobalVars.menusNames[App.UI.SlideMenu.CurrentSlideIndex]).GetComponent<GenericScreen>().OnPreFocus();

@@ -215,9 +215,9 @@ public class SliderList : MonoBehaviour {
 		
 		_currentSlide = slideNumber;
 		var v = transform.localPosition;
-		// Shifts the list so the chosen item's left edge sits at the current origin: item 2 at
-		// width 400 moves it left by 800.
-		v.x -= GetItemX(slideNumber) - _itemWidth/2f;
+		// Shifts the list from its rest origin so the chosen item's left edge sits there: item 2 at
+		// width 400 puts it 800 left of the origin.
+		v.x = firstListPosition.x - (GetItemX(slideNumber) - _itemWidth/2f);
 		transform.localPosition = v;
 	}
 	

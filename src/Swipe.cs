@@ -8,8 +8,8 @@ using TouchScript.Gestures.Simple;
 
 
 /// <summary>
-/// Tracks a single press and, on release, turns its last frame delta into a vertical swipe on the
-/// current screen.
+/// Tracks a single press and, on release, turns its last frame delta into a horizontal swipe on the
+/// slide menu or a vertical swipe on the current screen.
 /// </summary>
 public class Swipe : MonoBehaviour {
 	private GameObject notePad;
@@ -32,10 +32,13 @@ public class Swipe : MonoBehaviour {
 	void Start() {
 		// Lookup by name; renaming the SlideMenu object breaks horizontal swipes.
 		sliderMenu = GameObject.Find("SlideMenu");
+		// The press is polled once a frame.
+		StartCoroutine(swipeChekUpdate(0f));
 	}
 	
 	private IEnumerator swipeChekUpdate(float delay) {
 		yield return new WaitForSeconds(delay);
+		checkDrag();
 		StartCoroutine(swipeChekUpdate(delay));
 	}
 	
@@ -63,6 +66,8 @@ public class Swipe : MonoBehaviour {
 				startDrag = true;
 				startPosX = posx;
 				startPosY = posy;
+				oldPosX = posx;
+				oldPosY = posy;
 			} else { // swipedelta calc
 				// Delta is per-frame movement, not total travel, so a slow long drag will not pass
 				// the speed test.
@@ -84,9 +89,10 @@ public class Swipe : MonoBehaviour {
 				return;
 			} else {
 				// Uses whichever axis moved more in the last frame; 4 pixels per frame is the
-				// minimum speed.
+				// minimum speed. Each check acts only when its own axis moved more.
 				float deltaSelect = Mathf.Abs(deltaX) > Mathf.Abs(deltaY) ? deltaX : deltaY;
 				if (Mathf.Abs(deltaSelect) > _swipeSpeed) {
+					checkSwipeHorizontal();
 					checkSwipeVertical();
 				}
 			}

@@ -205,6 +205,8 @@ public class BoutiqueTests
             links[1].AddComponent<BoxCollider>();
             links[2].AddComponent<exSpriteFont>();
             Array.ForEach(links, l => { if (l.collider == null) l.AddComponent<exSprite>(); });
+            // A screen whose rectangle is fractional: the bars' last step lands off the target by rounding.
+            MainCamera.Instance.camera.orthographicSize = 333.3f;
             Elevator elevator = TestGame.Create<Elevator>("links", links, "_upButton", NewButton(), "_downButton", NewButton(),
                 "_floorForSale", NewButton());
             Button forSale = TestGame.Get<Button>(elevator, "_floorForSale");

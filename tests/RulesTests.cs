@@ -26,6 +26,17 @@ public class RulesTests
     }
 
     [Fact]
+    public void AGridIsEmptyUntilInitLaysItOutByTheLimitsGiven()
+    {
+        EngineLoop.Reset();
+        Grid grid = TestGame.Create<Grid>("_elementSize", new Vector2(100f, 50f));
+        Assert.Equal(Vector2.zero, grid.ContentSize);
+        grid.Init(new GameObject("cell"), 5, 0, 2);
+        Assert.Equal(new Vector2(200f, 150f), grid.ContentSize);
+        Assert.Equal(new Vector3(50f, -125f, 0f), grid.Elements[4].localPosition);
+    }
+
+    [Fact]
     public void RushCostRisesWithTheRemainingMinutes()
     {
         TestGame.Load();

@@ -151,6 +151,26 @@ public class StudioTests
         DesignedClothesGroup dresses = Assert.Single(Model.PortfolioManager.GetAllGroups());
         Assert.Equal("Second", Assert.Single(dresses.GetClothesItems()).Name);
         Assert.Equal("Second", Assert.Single(Model.PortfolioManager.GetItems()).Name);
+
+        // A design whose preview file is missing shows its model's thumbnail.
+        portfolio.gameObject.SetActive(false);
+        confirm.gameObject.SetActive(false);
+        DesignedClothesItem second = Model.PortfolioManager.GetItems()[0];
+        second.Preview = new GenericImage("missing", GenericImage.ImageSource.FileSystem);
+        Model.PortfolioManager.SetCurrentItem(second);
+        GameObject preview = new GameObject("preview");
+        BoutiqueTests.Drawn(preview.AddComponent<CustomSprite>());
+        TestGame.Create<ConfirmClothesModelScreen>("_confirmButton0", new GameObject("b0").AddComponent<Button>(),
+            "_confirmButton1", new GameObject("b1").AddComponent<Button>(), "_confirmButton2", new GameObject("b2").AddComponent<Button>(),
+            "_priceCoins", new GameObject("price"), "confirmScreenModelPreview", preview,
+            "confirmScreenModelName", new GameObject("name").AddComponent<exSpriteFont>().gameObject,
+            "confirmScreenModelTraits", new GameObject("traits").AddComponent<exSpriteFont>().gameObject,
+            "BackGroundModelPreview", new GameObject("back").AddComponent<exSprite>().gameObject,
+            "BottomPanel", new GameObject("bottom").AddComponent<exSprite>().gameObject,
+            "UpperPanel", new GameObject("upper").AddComponent<exSprite>().gameObject);
+        EngineLoop.RunFrame();
+        Assert.Equal(0, Debug.ExceptionCount);
+        Assert.Same(second.Model.ThumbnailImage.GetTexture(), preview.renderer.material.mainTexture);
     }
 
     [Fact]
