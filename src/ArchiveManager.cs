@@ -69,9 +69,9 @@ public class ArchiveManager : IPlistSerializable
             {
                 if (_collections[i].GetItems().Count == 0)
                 {
-                    // After RemoveAt the next collection has shifted into slot i, and i++ then
-                    // skips it on the following pass.
-                    _collections.RemoveAt(i++);
+                    // After RemoveAt the next collection has shifted into slot i, so i steps back
+                    // to look at it on the following pass.
+                    _collections.RemoveAt(i--);
                 }
             }
         }

@@ -79,7 +79,7 @@ public class BoutiqueFloor
                 if (i == _racks.Count)
                 {
                     UnityEngine.Debug.LogWarning("Adding new rack " + i);
-                    _racks.Add(new ClothesRack());
+                    AddRack(new ClothesRack());
                 }
                 _racks[i].Deserialize((Dictionary<string, object>)l[i]);
             }

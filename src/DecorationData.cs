@@ -12,7 +12,7 @@ public class DecorationData : DragParameters
 	}
 
 	/// <summary>
-	/// Same start position as LayerData, but identity rotation and unit scales; this is a separate
+	/// Same start position and identity rotation as LayerData, but unit scales; this is a separate
 	/// method, not an override.
 	/// </summary>
 	public void ResetDragParameters()

@@ -1209,6 +1209,7 @@ public class DesignScreen : GenericScreen
         RenderTexture rt = TextureFactory.CreateRender(background.width, background.height);
         _renderCameraOrnament.targetTexture = rt;
         _renderCameraOrnament.Render();
+        _renderCameraOrnament.targetTexture = null;
 
         // The layer template and the rendered ornament are combined into the final layer texture.
         // The render texture is destroyed right after, so the result must not keep a reference to

@@ -723,6 +723,10 @@ public class DesignWizard : IDesignWizard
         {
             CancelCurrentDecoration();
         }
+        else if (_currentSelection == WizardCurrentSelection.Layer)
+        {
+            CancelCurrentLayer();
+        }
         SetCurrentWizardSelection(WizardCurrentSelection.None);
     }
 
@@ -739,6 +743,7 @@ public class DesignWizard : IDesignWizard
 
         // Restores the placement saved when editing began.
         layer.CopyDragParameters(_lastEditableDragParameters);
+        layer.Editing = false;
     }
 
     private void SaveDesignedModel(string modelName)

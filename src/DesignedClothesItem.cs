@@ -118,7 +118,8 @@ public class DesignedClothesItem
             foreach (Object matName in matsSerialized)
             {
                 Fashion.ClothesMaterial mat = materialsManager.GetMaterialByName((String)matName);
-                MaterialsUsed.Add(mat);
+                if (mat != null)
+                    MaterialsUsed.Add(mat);
             }
         }
         if (data.ContainsKey("DecorationsUsed") == true)
@@ -127,10 +128,10 @@ public class DesignedClothesItem
             List<Object> decorationsSerialized = (List<Object>)data["DecorationsUsed"];
             foreach (Object decName in decorationsSerialized)
             {
-                // autocreate is false, so an unknown name adds a null entry that later trait
-                // lookups will dereference.
+                // autocreate is false, so an unknown name gives null and is skipped.
                 Fashion.ClothesDecoration dec = decorationsManager.GetDecorationByName((String)decName, false);
-                DecorationsUsed.Add(dec);
+                if (dec != null)
+                    DecorationsUsed.Add(dec);
             }
         }
     }

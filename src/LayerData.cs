@@ -27,7 +27,7 @@ public class LayerData : DragParameters
 	{
 		// Default placement (400, -640, 0), with scaling and textureScaling both at 15.
 		position = new Vector3(400, -640, 0);
-		rotation = new Quaternion(0, 0, 0, 0);
+		rotation = Quaternion.identity;
 		scaling = new Vector3(15, 15, 15);
 		localScaling = Vector3.one;
 		textureScaling = new Vector3(15, 15, 15);

@@ -64,11 +64,12 @@ public class PortfolioManager : IPlistSerializable
 	
 	public void Deserialize(Dictionary<string,object> data)
 	{
-		// A missing "items" key leaves the current list untouched; when present the list is
-		// replaced, but groups already built are kept, so AddItem appends to them.
+		// A missing "items" key leaves the current list untouched; when present the list and the
+		// groups are replaced, so AddItem builds the groups again.
 		if (data.ContainsKey("items"))
 		{
 			_items = new List<DesignedClothesItem>();
+			_groups = new List<DesignedClothesGroup>();
 			List<object> itemsData = (List<object>)data["items"];
 			foreach(var itemData in itemsData)
 			{

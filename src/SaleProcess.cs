@@ -150,6 +150,10 @@ public class SaleProcess : MonoBehaviour
         {
             _pileImage.DestroyCachedTexture();
         }
+        foreach (Material material in _instantiatedMaterials)
+        {
+            Destroy(material);
+        }
     }
 
     /// <summary>
@@ -173,8 +177,8 @@ public class SaleProcess : MonoBehaviour
     public void SetRemainingTime(double secondsLeft)
     {
         var time = TimeSpan.FromSeconds(secondsLeft);
-        // Hours are not wrapped into days, so 90000 seconds shows as 01:00:00.
-        _timeLabel.text = string.Format("{0:00}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
+        // Whole days count as hours, so 90000 seconds shows as 25:00:00.
+        _timeLabel.text = string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
     }
 
     public void Show()

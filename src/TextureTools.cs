@@ -33,7 +33,7 @@ public class TextureTools : MonoBehaviour
                 Color32 colorDress = dressTexture.GetPixel(x, y);
                 Color32 colorMosaic = textureMosaic.GetPixel(x + offset, y);
 
-                if (colorDress.r == 1 && colorDress.g == 1 && colorDress.b == 1 && colorDress.a == 0)
+                if (colorDress.r == 255 && colorDress.g == 255 && colorDress.b == 255 && colorDress.a == 0)
                 {
                     colorToSet = Color.clear;
                 }
@@ -322,12 +322,12 @@ public class TextureTools : MonoBehaviour
                 for (int i = texturesDress.Count - 1; i >= 0; i--)
                 {
                     // Выходим за пределы атласа
-                    if (textureDecor.width < texturesDress[0].width && (x < isOffsetX || x > textureDecor.width + isOffsetX))
+                    if (textureDecor.width < texturesDress[0].width && (x < isOffsetX || x >= textureDecor.width + isOffsetX))
                     {
                         continue;
                     }
 
-                    if (textureDecor.height < texturesDress[0].height && (y < isOffsetY || y > textureDecor.height + isOffsetY))
+                    if (textureDecor.height < texturesDress[0].height && (y < isOffsetY || y >= textureDecor.height + isOffsetY))
                     {
                         continue;
                     }
@@ -532,6 +532,7 @@ public class TextureTools : MonoBehaviour
 
         Texture2D nTex = TextureFactory.Create((int)newSize.x, (int)newSize.y, TextureFormat.ARGB32);
         nTex.ReadPixels(new Rect(0, 0, (int)newSize.x, (int)newSize.y), 0, 0);
+        nTex.Apply();
         RenderTexture.active = null;
         Destroy(rt);
 

@@ -36,7 +36,16 @@ public class StudioTests
         DesignWizard wizard = ChooseModel("Classic Shift Dress");
         Assert.Equal("ConfirmClothesModelScreen", ui.ScreensAsked.Last());
         Assert.Equal(2, wizard.GetLayersCount());
+        Assert.NotNull(wizard.GetCurrentClothesModel().ModelType.GetClothesModels());
         wizard.SetMaterialForLayer(0, Material("Floral Cotton"));
+        // A finished layer is edited and moved, then the edit is cancelled: it is back as it was.
+        wizard.SetFinalLayerImageTextureByIndex(0, new Texture2D(4, 4));
+        wizard.EditDesignComponentByIndex(0);
+        Vector3 placed = wizard.GetLayerByIndex(0).position;
+        wizard.GetLayerByIndex(0).position = Vector3.zero;
+        wizard.CancelCurrentEditing();
+        Assert.Equal(placed, wizard.GetLayerByIndex(0).position);
+        Assert.Single(wizard.GetFinalPreviewTexturesList());
         wizard.SetMaterialForLayer(1, Material("Pink Silk"));
         Model.FashionPackagesManager.ProcessLevelEarned(2); // brings the Holiday Pack's Star Patch
         wizard.AddDecoration(Model.DecorationsManager.GetDecorationByName("Star Patch", false));
@@ -72,6 +81,10 @@ public class StudioTests
         Assert.Equal(guid, design.Guid);
         Assert.Equal("Garden Party", design.Name);
         Assert.Equal(2, design.MaterialsUsed.Count);
+        // A saved design naming a decoration the catalogue no longer has still loads and scores.
+        Dictionary<string, object> saved = design.Serialize();
+        saved["DecorationsUsed"] = new List<object> { "Gone" };
+        Assert.Empty(new DesignedClothesItem(saved).GetDecorationsTraits());
     }
 
     [Fact]
@@ -227,5 +240,14 @@ public class StudioTests
         Assert.Equal(1, Model.PlayerProgress.GiftCards);
         Assert.Same(design, Assert.Single(Model.PortfolioManager.GetItems()));
         Assert.Empty(Model.ArhiveManager.GetCollections());
+
+        // Archived again alone, then with another design: restoring it empties the first
+        // collection and takes it out of the next one too.
+        Model.ArhiveManager.AddCollection("Spring");
+        Model.PortfolioManager.AddItem(design);
+        DesignedClothesItem other = TestGame.Design("Other");
+        Model.ArhiveManager.AddCollection("Summer");
+        Model.ArhiveManager.RestoreDesign(design);
+        Assert.Equal(new[] { other }, Assert.Single(Model.ArhiveManager.GetCollections()).GetItems());
     }
 }

@@ -19,6 +19,7 @@ public class ClothesModelType {
 
   public ClothesModelType(string name) {
     Name = name;
+    models = new List<ClothesModel>();
   }
 
   public string Name {
