@@ -79,13 +79,16 @@ public class AllTastesDiscoveredScreen : GenericScreen
         // Index 2 of the main screens. It must match the slide order.
         App.UI.MainGuiManager.ShowScreenByIndex(2);
         App.UI.ScreensManager.HideContentScreenToLeftAndDestroy();
-        // Rewards are paid once the next screen takes focus, after this screen is gone.
+        // Rewards are paid once the next screen takes focus, after this screen is gone; a second
+        // tap does not subscribe them twice.
+        App.UI.ScreensManager.ScreenFocused -= AddRewards;
         App.UI.ScreensManager.ScreenFocused += AddRewards;
     }
 
     private void _studioButton_onClick(Button obj)
     {
         App.UI.ScreensManager.BackScreen(false);
+        App.UI.ScreensManager.ScreenFocused -= AddRewards;
         App.UI.ScreensManager.ScreenFocused += AddRewards;
     }
 

@@ -37,6 +37,8 @@ public class ClientRequestPanel : ClientRequestPanelBase {
     }
 
     private void OnDestroy() {
+        // Reading material in Init made this panel its own copy.
+        Destroy(_portrait.material);
         // The callback decides whether the cached body texture may be freed; true frees it.
         if (_destroyCallback(this)) {
             Request.RequestingClient.BodyImage.DestroyCachedTexture(false);

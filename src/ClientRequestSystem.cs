@@ -86,11 +86,10 @@ public class ClientRequestSystem
 		}
 		var modelCount = availableModels.Count;
 		// Integer division caps how often one primary trait may appear. For example, 7 unlocked
-		// models allow at most 1 model per trait, and fewer than 4 models allow 0, so every trait
-		// takes the removal pass.
-		var primaryTraitMaxOccurence = modelCount/4;
+		// models allow at most 1 model per trait, as do fewer than 4 models.
+		var primaryTraitMaxOccurence = Math.Max(1, modelCount/4);
 
-		foreach (var pt in primaryTrats)
+		foreach (var pt in new HashSet<Trait>(primaryTrats))
 		{
 			var traitOccurred = 0;
 			foreach (var pt2 in primaryTrats)

@@ -19,8 +19,8 @@ public class ClientsController
 		if (progress.Level >= balance.FirstScratchLevel)
 		{
 			TimeSpan t = TimeSpan.FromSeconds(AppModel.Instance.BonusRewardsManager.TimeToNextRun);
-			// Days are dropped: 90000 s (25 h) shows as "01:00:00".
-			string formattedTime = string.Format("{0:00}:{1:00}:{2:00}", t.Hours, t.Minutes, t.Seconds);
+			// Hours include whole days: 90000 s (25 h) shows as "25:00:00".
+			string formattedTime = string.Format("{0:00}:{1:00}:{2:00}", (int)t.TotalHours, t.Minutes, t.Seconds);
 
 			Popup.ShowWarning("Come back soon!",
 			                  "You will receive new requests when you level up or in " + formattedTime + " .",

@@ -150,9 +150,10 @@ public class ClientsManager : IPlistSerializable
 	}
 	
 	/// <summary>
-	/// Builds one entry per distinct client name: the active variant if there is one, else the
-	/// variant with the lowest unlock level. Entries are ordered by that level, then by name, then
-	/// by Order; the last sort is stable, so ties on Order keep the level and name order.
+	/// Builds one entry per distinct client name: the active variant if there is one, else an
+	/// activated one, else the variant with the lowest unlock level. Entries are ordered by that
+	/// level, then by name, then by Order; the last sort is stable, so ties on Order keep the
+	/// level and name order.
 	/// </summary>
 	public System.Collections.ObjectModel.ReadOnlyCollection< Client > GetClientsSortedForNotepad()
 	{
@@ -189,7 +190,7 @@ public class ClientsManager : IPlistSerializable
 				{
 					curClient = c;
 				}
-				else if (c.Activated && curClient != null) // inner client, no need to show him
+				else if (c.Activated && curClient == null) // inner client, shown only while no variant is active
 				{
 					curClient = c;
 				}
@@ -659,6 +660,8 @@ public class ClientsManager : IPlistSerializable
 			yield return premiumRequest;
 			--count;
 		}
+		if (count <= 0)
+			yield break;
 		
 		var regularRequests = GetClientRequests(r => !(r is CommissionClientRequest || r is CommissionFBClientRequest), count);
 		foreach (var request in regularRequests)

@@ -151,6 +151,7 @@ public class DialogueManager
                     // Keyed by the text so CreateBlurb can find it from the chosen intro; a
                     // duplicate intro text throws.
                     dialogue._lineIntroIsQuestion.Add(dialogue._text, dialogue.IsAQuestion);
+                    dialogue._lineIntros.Add(dialogue._text);
                 }
                 else if (dialogue.Identifier.Equals("requestOutro"))
                 {
@@ -301,9 +302,7 @@ public class DialogueManager
     public String GetClientIntroduction(Client client)
     {
         Dialogue dialogue = GetClientDialogue(client);
-        // Only null is checked for _clientIntro, not empty content, so a client file with no
-        // introduction line makes Equals throw.
-        if (dialogue == null || dialogue._clientIntro.Equals(String.Empty))
+        if (dialogue == null || string.IsNullOrEmpty(dialogue._clientIntro))
         {
             return "Hi! I'm a character without an introduction at the moment.";
         }
@@ -325,12 +324,13 @@ public class DialogueManager
         Dialogue dialogue = GetClientDialogue(request.RequestingClient);
         if (dialogue != null && dialogue._commissionIntro.Count > 0)
         {
-            // The intro and outro share _lastCommission. The intro call updates it first, so the
-            // outro for the same request keeps its old index and is not re-rolled.
+            // The intro and outro share _lastCommission. The intro call updates it first, so it
+            // rolls the outro index for the new request too.
             if (_lastCommission == null || (request != _lastCommission))
             {
                 _lastCommission = request;
                 _lastCommissionIntroIndex = UnityEngine.Random.Range(0, dialogue._commissionIntro.Count);
+                _lastCommissionOutroIndex = UnityEngine.Random.Range(0, dialogue._commissionOutro.Count);
             }
             return dialogue._commissionIntro[_lastCommissionIntroIndex];
         }
@@ -389,8 +389,8 @@ public class DialogueManager
                     continue;
                 }
 
-                // Only a key with "Always" after its first character takes this branch. That
-                // ending is returned at once, ahead of the pooled ones.
+                // Only a key with "Always" after its first character takes this branch, e.g.
+                // "BoldAlways". That ending is returned at once, ahead of the pooled ones.
                 int indexOfAlways = traitName.IndexOf("Always");
                 TraitsManager traitsManager = AppModel.Instance.TraitsManager;
                 if (indexOfAlways <= 0)
@@ -403,9 +403,8 @@ public class DialogueManager
                 }
                 else
                 {
-                    // Substring takes exactly the six characters of "Always", so the trait looked
-                    // up is named "Always".
-                    string trimmedTraitName = traitName.Substring(indexOfAlways, 6);
+                    // The trait looked up is the name before "Always".
+                    string trimmedTraitName = traitName.Substring(0, indexOfAlways);
                     Trait currTrait = traitsManager.GetTraitByName(trimmedTraitName, false);
                     if (requestTraits.Contains(currTrait))
                     {

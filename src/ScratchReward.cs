@@ -97,10 +97,8 @@ public class ScratchReward
         int designProb = bigGiftCardProb + balance.GrandPrizeDesignChance;
 
         System.Random random = new System.Random(seed);
-        // The upper bound of Next is exclusive, so with designProb - 1 the roll never reaches the
-        // last unit of the design weight; if all chances sum to 1 or less, Next throws or always
-        // returns 0.
-        int rand = random.Next(0, designProb - 1);
+        // The upper bound of Next is exclusive, so every unit of the weights can be rolled.
+        int rand = random.Next(0, designProb);
 
         if (rand < bargeCashProb)
         {
@@ -125,7 +123,7 @@ public class ScratchReward
 
     /// <summary>
     /// The same seed as the type roll is reused, so a given seed always picks the same model from
-    /// the same list.
+    /// the same list; the sample the type roll took is skipped.
     /// </summary>
     private static ScratchReward DesignGrandPrize(int seed)
     {
@@ -142,6 +140,7 @@ public class ScratchReward
             if (allModels.Count > 0)
             {
                 var random = new System.Random(seed);
+                random.Next();
                 int index = random.Next(0, allModels.Count);
                 reward = ScratchReward.GrandPrizeDesign(allModels[index]);
             }

@@ -56,6 +56,7 @@ public class ScratchToWinController : MonoBehaviour
 				if(_rewards == null)
 				{
 					Debug.LogError("No rewards generated!");
+					_scratchCount = 0;
 					return false;
 				}
 				_rewards.ForEach(r=> { print(r); }, false);

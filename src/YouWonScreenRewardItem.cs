@@ -200,6 +200,7 @@ public class YouWonScreenRewardItem : MonoBehaviour
 
             if (value < 0 || value > 1)
             {
+                value = Mathf.Clamp01(value);
                 alphaDelta = -alphaDelta;
             }
 

@@ -78,6 +78,11 @@ public class ClientTests
         // Mia is not met yet and Zoe, met or not, is away: only Brooke has work.
         zoe.Met = true;
         Assert.Equal(new[] { brooke }, clients.GetActiveMetClients());
+
+        // A client file without an introduction line gets the fixed one.
+        DialogueManager dialogues = AppModel.Instance.DialogueManager;
+        dialogues.GetDialogues().First(d => d.ClientName == zoe.Identifier)._clientIntro = null;
+        Assert.StartsWith("Hi! I'm a character", dialogues.GetClientIntroduction(zoe));
     }
 
     [Fact]
@@ -145,6 +150,15 @@ public class ClientTests
         progress.AddCash(request.CashReward);
         Assert.Equal(new[] { 25, 1070 }, new[] { progress.Experience, progress.Cash });
 
+        // The panel's blurb starts with the client's own request intro; an ending keyed by a trait
+        // and "Always" is the one said when the request has that trait.
+        Dialogue lines = AppModel.Instance.DialogueManager.GetDialogues().First(d => d.ClientName == brooke.Identifier);
+        Assert.Equal(new[] { "I need a new" }, lines._lineIntros);
+        lines._lineEndings["DressAlways"] = new List<string> { "for the opera." };
+        ClientRequest dress = new ClientRequest { RequestingClient = brooke };
+        dress.SetDesignTraits(new List<Trait> { AppModel.Instance.TraitsManager.GetTraitByName("Dress") });
+        Assert.Equal("I need a new dress for the opera.", AppModel.Instance.DialogueManager.CreateBlurb(brooke, dress));
+
         // Nothing designed: the request stays open at its rewards.
         App.Controller.DesignWizard.Start_ChooseClothesModel(unanswered);
         system.UserDone();
@@ -178,6 +192,7 @@ public class ClientTests
     [Fact]
     public void J10_AnExtraRequestCostsGiftCards()
     {
+        Random.seed = 1;
         TestGame.LoadWithApp();
         PlayerProgress progress = AppModel.Instance.PlayerProgress;
         ClientsManager clients = AppModel.Instance.ClientsManager;
@@ -198,6 +213,21 @@ public class ClientTests
         Assert.Contains(clients.GetRequests(), r => r == extra);
         Assert.Equal(1, purchased);
         Assert.False(extra.Completed);
+
+        // The designs asked for keep at most one model per primary trait for each 4 unlocked, and
+        // at least one: a shift dress stays, and a lone swimsuit is kept.
+        ClientRequestSystem system = AppModel.Instance.ClientRequestSystem;
+        for (int i = 0; i < 10; i++)
+        {
+            TestGame.Send(system, "refreshRandomDesigns");
+            Assert.Contains(system.DesignPossibilities, m => m.GetPrimaryTrait().Name == "Dress");
+        }
+        foreach (ClothesModel model in AppModel.Instance.ClothesModelManager.GetUnlockedClothesModels().Where(m => m.Name != "Striped Swimsuit"))
+        {
+            model.Unlocked = false;
+        }
+        system.DesignPossibilities.Clear();
+        Assert.Equal("Striped Swimsuit", system.getRandomDesign().Name);
     }
 
     [Fact]
@@ -220,6 +250,13 @@ public class ClientTests
         CommissionClientRequest commission = Assert.Single(clients.GetRequests().OfType<CommissionClientRequest>());
         Assert.NotSame(unpaid, commission);
         Assert.DoesNotContain(unpaid.RequestingClient.GetRequests(), r => r == unpaid);
+        // The left panel asked for one request shows the commission alone.
+        Assert.Same(commission, Assert.Single(clients.GetRequestsForStudioScreenLeftPanel(1)));
+        // Each new commission rolls its own ending from the client's lines.
+        Client asking = commission.RequestingClient;
+        AppModel.Instance.DialogueManager.GetDialogues().First(d => d.ClientName == asking.Identifier)._commissionOutro.AddRange(new[] { "first.", "second.", "third." });
+        Assert.True(Enumerable.Range(0, 20).Select(i => AppModel.Instance.DialogueManager.CreateBlurb(asking,
+            new CommissionClientRequest { RequestingClient = asking, SpecificDesign = commission.SpecificDesign })).Distinct().Count() > 1);
 
         // As StudioScreen accepts it: gift cards, PaidFor, then the wizard on the commission's model.
         Assert.False(market.PurchaseWithGiftCards(cost));

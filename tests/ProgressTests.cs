@@ -169,5 +169,18 @@ public class ProgressTests
         ScratchReward fallback = ScratchReward.ChooseGrandPrize(prizes.IndexOf(design));
         Assert.Equal(ScratchRewardType.GrandPrizeCash, fallback.RewardType);
         Assert.Equal(1000, fallback.Amount);
+
+        // Any model of the package can be won, and every unit of the weights can be rolled.
+        Package bonusPackage = Model.FashionPackagesManager.GetPackageByName("BonusPackage", false);
+        string[] models = { "Wrap Top", "Pencil Skirt" };
+        foreach (string name in models)
+        {
+            bonusPackage.AddClothesModel(Model.ClothesModelManager.GetModelByName(name, false));
+        }
+        Assert.Equal(models, Enumerable.Range(0, 100).Select(ScratchReward.ChooseGrandPrize)
+            .Where(p => p.Design != null).Select(p => p.Design.Name).Distinct().OrderBy(n => Array.IndexOf(models, n)));
+        Model.GameBalance.GrandPrizeCashChance = Model.GameBalance.GrandPrizeDesignChance = 1;
+        Model.GameBalance.GrandPrizeGiftCardChance = 0;
+        Assert.Contains(Enumerable.Range(0, 40).Select(ScratchReward.ChooseGrandPrize), p => p.RewardType == ScratchRewardType.GrandPrizeDesign);
     }
 }
