@@ -93,16 +93,16 @@ public class CompleteGoal : Goal
         Debug.Log("ParseForAllTastesFound = " + _primaryTag);
         if (client.Name.Equals(_secondaryTags))
         {
-            bool autonomicEyebrows = true;
+            bool allTastesRevealed = true;
             foreach (ClientTaste clientTaste in client.GetTastes())
             {
                 if (!clientTaste.Revealed)
                 {
-                    autonomicEyebrows = false;
+                    allTastesRevealed = false;
                     break;
                 }
             }
-            if (autonomicEyebrows)
+            if (allTastesRevealed)
             {
                 this.TestForComplete(1);
             }
@@ -134,24 +134,24 @@ public class CompleteGoal : Goal
             var activeMetClients = clientsManager.GetActiveMetClients();
 
             Client client = null;
-            int unotovedTastes = 0;
+            int unrevealedTastes = 0;
 
             foreach (Client activeMetClient in activeMetClients)
             {
                 var clientTastes = activeMetClient.GetTastes();
 
-                unotovedTastes = 0;
+                unrevealedTastes = 0;
                 foreach (var taste in clientTastes)
                 {
                     if (!taste.Revealed)
                     {
-                        unotovedTastes++;
+                        unrevealedTastes++;
                     }
                 }
 
                 // Only clients with 2 or 3 unrevealed tastes qualify; the last one that matches in
                 // the list is chosen.
-                if (unotovedTastes == 2 || unotovedTastes == 3)
+                if (unrevealedTastes == 2 || unrevealedTastes == 3)
                 {
                     client = activeMetClient;
                 }
