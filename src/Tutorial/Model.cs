@@ -261,7 +261,7 @@ namespace Tutorial
                 },
                 new Step
                 {
-                    TimerDelay = 3,
+                    TimerDelay = GameBalance.TutorialProductionTime,
                     FinishCondition = FinishConditionType.Timer,
                 },
                 new Step
@@ -310,7 +310,7 @@ namespace Tutorial
                 },
                 new Step
                 {
-                    TimerDelay = 10,
+                    TimerDelay = GameBalance.RushSaleTime,
                     FinishCondition = FinishConditionType.Timer
                 },
                 new Step
