@@ -62,7 +62,7 @@ public class HintUI : ISliderOwner
         for (int i = 0; i < hintsNames.Count; i++)
         {
             // Each page sits one page width further right: page i is at x = 566 * i.
-            var hintObj = (exSprite) Utilities.CreateObject(prefab, _itemsContainer, Vector3.right * _hintItemWidth * i)
+            var hintObj = Utilities.CreateObject(prefab, _itemsContainer, Vector3.right * _hintItemWidth * i)
                 .GetComponent<exSprite>();
 
             // Only the part before the first dot is used as the sprite name, so "tip.png" becomes

@@ -67,8 +67,7 @@ public class Utilities : MonoBehaviour
     /// </summary>
     public static float ScreenProportionWidth()
     {
-        float result = Screen.width;
-        return result;
+        return Screen.width;
     }
 
     /// <summary>
