@@ -225,7 +225,7 @@ public class GoalsManager : IPlistSerializable
 
     // The new goal's events are wired here; CreateGoalFromDictionary has already subscribed it to
     // game events.
-    goal.OnCompleted += OnGoalCompleted; ;
+    goal.OnCompleted += OnGoalCompleted;
     goal.OnSkipped += OnGoalSkipped;
     _currentGoals[term] = goal;
   }

@@ -15,7 +15,7 @@ public class TutorialController : MonoBehaviour
 	{
 		_skipButton.onClick += OnSkip;
 		
-		_tutorialModel = AppModel.Instance.Tutorial;;
+		_tutorialModel = AppModel.Instance.Tutorial;
 	}
 	
 	private void Start()
