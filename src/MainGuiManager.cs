@@ -146,13 +146,13 @@ public class MainGuiManager : IMainGuiManager
         _scratchTimerLabel = _scratchTimerAnimator.transform.Find("Button/Label").
             GetComponent<exSpriteFont>();
 
-        leftBtns = (GameObject)headerCont.transform.Find("LeftButtons").gameObject;
-        rightBtns = (GameObject)headerCont.transform.Find("RightButtons").gameObject;
-		headerBackBtn = (GameObject)leftBtns.transform.Find("IconBack").gameObject;
-		headerSettingsBtn = (GameObject)leftBtns.transform.Find("IconSettings").gameObject;
+        leftBtns = headerCont.transform.Find("LeftButtons").gameObject;
+        rightBtns = headerCont.transform.Find("RightButtons").gameObject;
+		headerBackBtn = leftBtns.transform.Find("IconBack").gameObject;
+		headerSettingsBtn = leftBtns.transform.Find("IconSettings").gameObject;
 		_backButton = headerBackBtn.GetComponent<Button>();
 		_settingsButton = headerSettingsBtn.GetComponent<Button>();
-		hintBtn = (GameObject)rightBtns.transform.Find("IconHelp").gameObject;
+		hintBtn = rightBtns.transform.Find("IconHelp").gameObject;
 		_hintButton = hintBtn.GetComponent<Button>();
 		levelValue = goodsCont.transform.Find("LevelValue").GetComponent<exSpriteFont>();
 		moneyValue = goodsCont.transform.Find("MoneyValue").GetComponent<exSpriteFont>();
@@ -164,7 +164,7 @@ public class MainGuiManager : IMainGuiManager
         _scratchTimerAnimator.ChildButton.onClick += OnScrathTimerButton;
 
 		expValueText = footerCont.transform.Find("ExpValueText").GetComponent<exSpriteFont>();
-		pages = (GameObject)footerCont.transform.Find("Pages").gameObject;
+		pages = footerCont.transform.Find("Pages").gameObject;
 		expProgress = footerCont.transform.Find("ExpBar").GetComponent<exSprite>();
         _titleAnimator = headerCont.transform.Find("Title").GetComponent<HeaderButtonAnimator>();
         titleMenu = _titleAnimator.transform.Find("Label").GetComponent<exSpriteFont>();
