@@ -260,8 +260,7 @@ public class Button : MonoBehaviour
 			Vector3 size =   collider.bounds.size;
 			Vector3 pos = collider.bounds.center;
 			Vector3 leftTop = pos - size / 2;
-			Rect result = new Rect(leftTop.x, leftTop.y, size.x, size.y);
-			return result;
+			return new Rect(leftTop.x, leftTop.y, size.x, size.y);
 		}
 	}
 

@@ -26,8 +26,7 @@ public class HierarchyList : HierarchyListBase
 		
 		if(CurrentScreenNumber == 1)
 		{
-			List<HierarchyListItem> returnValue = Subitems[SelectedItem].Subitems;
-			return returnValue;
+			return Subitems[SelectedItem].Subitems;
 		}
 
 		return null;

@@ -19,9 +19,7 @@ public class MainGenericScreen : GenericScreen
             // -480).
             Vector2 position = new Vector2(screenRect.width / 2, -screenRect.height / 2);
 
-            Vector3 newPos = transform.position + (Vector3)position;
-
-            return newPos;
+            return transform.position + (Vector3)position;
         }
     }
 

@@ -399,7 +399,6 @@ public class ScreensManager : IScreensManager
 
 	public void OnChangeScreenWithDelay(GameObject go, bool prefocus = true)
 	{
-		Utilities instance = Utilities.Instance();
-		instance.OnChangeScreen(go, prefocus);
+		Utilities.Instance().OnChangeScreen(go, prefocus);
 	}
 }
