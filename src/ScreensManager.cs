@@ -246,7 +246,7 @@ public class ScreensManager : IScreensManager
 		App.UI.SlideMenu.IsBackgroundVisible = true;
 		Vector3 v = _groupCont.transform.position;
 		v.x -= GlobalVars.itemWidth * 2;
-		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, 0.5f, SlideComplete);
+		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, GlobalVars.ScreenAnimationTime, SlideComplete);
 		NeedToRemoveHiddenScreen = true;
 		GameObject.Find(GlobalVars.menusNames[App.UI.SlideMenu.CurrentSlideIndex]).GetComponent<GenericScreen>().OnPreFocus();
 	}
@@ -343,11 +343,11 @@ public class ScreensManager : IScreensManager
 		{
 			Vector3 v1 = _sliderMenu.transform.position;
 			v1.x += GlobalVars.itemWidth * 2 * _direction;
-			MyTween.AddTranslationTween(_sliderMenu.transform, v1, EasingType.CubicOut, 0.5f);
+			MyTween.AddTranslationTween(_sliderMenu.transform, v1, EasingType.CubicOut, GlobalVars.ScreenAnimationTime);
 		}
 		Vector3 v = _groupCont.transform.position;
 		v.x += GlobalVars.itemWidth * GlobalVars.SLIDER_MENU_ITEM_COUNT * _direction;
-		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, 0.5f, SlideComplete);
+		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, GlobalVars.ScreenAnimationTime, SlideComplete);
 	}
 
     /// <summary>

@@ -170,7 +170,7 @@ public class SliderList : MonoBehaviour {
 		var newPos = transform.localPosition;
 		newPos.x = newPositionX;
 		
-		Tween.MyTween.AddTranslationTween(transform, newPos, EasingType.CubicOut, 0.5f, SlidingComplete,true);
+		Tween.MyTween.AddTranslationTween(transform, newPos, EasingType.CubicOut, GlobalVars.ScreenAnimationTime, SlidingComplete,true);
 	}
 	
 	public void SlideToNext() {

@@ -111,12 +111,12 @@ public class Swipe : MonoBehaviour {
 				// target x is -2680.
 				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*2 - GlobalVars.itemWidthWithGap*2;
 				App.UI.SlideMenu.CurrentSlideIndex ++;
-				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", 0.5));
+				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", GlobalVars.ScreenAnimationTime));
 			} else if (deltaX > 0 && App.UI.SlideMenu.CurrentSlideIndex > 0) {
 				iTween.Stop(sliderMenu);
 				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*2 + GlobalVars.itemWidthWithGap*2;
 				App.UI.SlideMenu.CurrentSlideIndex --;
-				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", 0.5));
+				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", GlobalVars.ScreenAnimationTime));
 			}
 		}
 		App.UI.SlideMenu.ScreenWasChanged = false;
