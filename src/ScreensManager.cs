@@ -24,7 +24,7 @@ public class ScreensManager : IScreensManager
         _sliderMenu = GameObject.Find("SlideMenu");
         // Starts the content group two item widths to the right of the camera, which is off-screen
         // until a screen slides in.
-        _groupCont.transform.position = new Vector3(Camera.mainCamera.transform.position.x + GlobalVars.itemWidth * 2, Camera.mainCamera.transform.position.y, _groupCont.transform.position.z);
+        _groupCont.transform.position = new Vector3(Camera.mainCamera.transform.position.x + GlobalVars.itemWidth * GlobalVars.SLIDER_MENU_ITEM_COUNT, Camera.mainCamera.transform.position.y, _groupCont.transform.position.z);
     }
 
     public event Action<GenericScreenBase> ScreenFocused;
@@ -245,7 +245,7 @@ public class ScreensManager : IScreensManager
 	{
 		App.UI.SlideMenu.IsBackgroundVisible = true;
 		Vector3 v = _groupCont.transform.position;
-		v.x -= GlobalVars.itemWidth * 2;
+		v.x -= GlobalVars.itemWidth * GlobalVars.SLIDER_MENU_ITEM_COUNT;
 		MyTween.AddTranslationTween(_groupCont.transform, v, EasingType.CubicOut, GlobalVars.ScreenAnimationTime, SlideComplete);
 		NeedToRemoveHiddenScreen = true;
 		GameObject.Find(GlobalVars.menusNames[App.UI.SlideMenu.CurrentSlideIndex]).GetComponent<GenericScreen>().OnPreFocus();
@@ -342,7 +342,7 @@ public class ScreensManager : IScreensManager
 		if (_actualListScreens.Count == 1)
 		{
 			Vector3 v1 = _sliderMenu.transform.position;
-			v1.x += GlobalVars.itemWidth * 2 * _direction;
+			v1.x += GlobalVars.itemWidth * GlobalVars.SLIDER_MENU_ITEM_COUNT * _direction;
 			MyTween.AddTranslationTween(_sliderMenu.transform, v1, EasingType.CubicOut, GlobalVars.ScreenAnimationTime);
 		}
 		Vector3 v = _groupCont.transform.position;

@@ -109,12 +109,12 @@ public class Swipe : MonoBehaviour {
 				iTween.Stop(sliderMenu);
 				// Slide positions step by twice the item width with gap, e.g. from index 1 the
 				// target x is -2680.
-				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*2 - GlobalVars.itemWidthWithGap*2;
+				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*GlobalVars.SLIDER_MENU_ITEM_COUNT - GlobalVars.itemWidthWithGap*GlobalVars.SLIDER_MENU_ITEM_COUNT;
 				App.UI.SlideMenu.CurrentSlideIndex ++;
 				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", GlobalVars.ScreenAnimationTime));
 			} else if (deltaX > 0 && App.UI.SlideMenu.CurrentSlideIndex > 0) {
 				iTween.Stop(sliderMenu);
-				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*2 + GlobalVars.itemWidthWithGap*2;
+				newPos = App.UI.SlideMenu.CurrentSlideIndex * -GlobalVars.itemWidthWithGap*GlobalVars.SLIDER_MENU_ITEM_COUNT + GlobalVars.itemWidthWithGap*GlobalVars.SLIDER_MENU_ITEM_COUNT;
 				App.UI.SlideMenu.CurrentSlideIndex --;
 				iTween.MoveTo(sliderMenu, iTween.Hash("x", newPos, "easeType", "easeOutCubic", "time", GlobalVars.ScreenAnimationTime));
 			}
