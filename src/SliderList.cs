@@ -7,7 +7,7 @@ public class SliderList : MonoBehaviour {
 	/// Divides half an item width to get the release threshold: with width 400 and 2.5, moving past
 	/// 80 units snaps to the neighbouring slide.
 	/// </summary>
-	[SerializeField] private float _koefCheckToSlideSencivity = 2.5f;
+	[SerializeField] private float _koefCheckToSlideSencivity = GlobalVars.sencivityKoef;
 	[SerializeField] private int _slideCount;
 	[SerializeField] private float _itemHeight;
 	[SerializeField] private float _itemWidth;
