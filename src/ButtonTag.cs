@@ -24,12 +24,9 @@ public enum ButtonTag
     RequestResolution_ToStudio = 13,
     Boutique_Mannequin = 14,
     ProductionLevelItem = 15,
-    /// <summary>
-    /// Written in hex: 0x10 to 0x13 are 16 to 19, so the sequence runs straight on to 20.
-    /// </summary>
-    Tutorial_Skip = 0x10,
-    RushSale = 0x11,
-    Popup_Ok = 0x12,
-    RewardBox_Reward = 0x13,
+    Tutorial_Skip = 16,
+    RushSale = 17,
+    Popup_Ok = 18,
+    RewardBox_Reward = 19,
     LevelUpBottomPanel_Button = 20
 }
