@@ -169,7 +169,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 	/// </summary>
 	private void SetTraitsText(Trait[] traits)
 	{
-		string lala = string.Empty;
+		string traitsText = string.Empty;
 		int charCount = 0;
 
 		// Stops before the last trait so it is added without a trailing comma; an empty array
@@ -180,10 +180,10 @@ public class ConfirmClothesModelScreen : GenericScreen {
 
 			if(charCount + currentTrait.Name.Length + 2 > 22)
 			{
-				lala += "\n";
+				traitsText += "\n";
 				charCount = 0;
 			}
-			lala += currentTrait.Name + ", ";
+			traitsText += currentTrait.Name + ", ";
 			charCount += currentTrait.Name.Length + 2;
 		}
 		
@@ -193,13 +193,13 @@ public class ConfirmClothesModelScreen : GenericScreen {
 		// otherwise just fit.
 		if(charCount + lastTrait.Name.Length + 2 > 22)
 		{
-			lala += "\n";
+			traitsText += "\n";
 			charCount = 0;
 		}
 		
-		lala += lastTrait.Name;
+		traitsText += lastTrait.Name;
 		
-		confirmScreenModelTraits.GetComponent<exSpriteFont>().text = lala;
+		confirmScreenModelTraits.GetComponent<exSpriteFont>().text = traitsText;
 	}
 	
 	void ShowClothesPreview(Texture2D previewTexture) {

@@ -615,12 +615,12 @@ public class DesignWizard : IDesignWizard
         ReadOnlyCollection<ClothesMaterial.Layer> layers = material.Layers;
         List<string> imagePaths = new List<string>();
         List<Color> colors = new List<Color>();
-        List<bool> fixedt = new List<bool>();
+        List<bool> fixedFlags = new List<bool>();
         for (int i = 0; i < layers.Count; i++)
         {
             imagePaths.Add(layers[i].image.ImageName);
             colors.Add(layers[i].color);
-            fixedt.Add(layers[i].isFixed);
+            fixedFlags.Add(layers[i].isFixed);
         }
 
         _layers[layerIndex].materialData.images = new List<GenericImage>();
@@ -632,7 +632,7 @@ public class DesignWizard : IDesignWizard
 
         _layers[layerIndex].materialData.colors = colors;
         _layers[layerIndex].materialData.name = material.Name;
-        _layers[layerIndex].materialData.isFixed = fixedt;
+        _layers[layerIndex].materialData.isFixed = fixedFlags;
 
         _layers[layerIndex].clothesMaterial = material;
         // A new material starts from default drag placement.

@@ -12,21 +12,21 @@ public class PreviewsRenderer : MonoBehaviour
 	[SerializeField] private Shader _coloredSpriteShader;
 	[SerializeField] private Shader _coloredSpriteBGBlendShader;
 
-	private Material renderMaterial1;
-	private Material renderMaterial2;
+	private Material bgBlendMaterial;
+	private Material spriteMaterial;
 
 	private Texture2D silhoutteTexture;
 
 	private void Awake()
 	{
-		renderMaterial1 = new Material(_coloredSpriteBGBlendShader);
-		renderMaterial2 = new Material(_coloredSpriteShader);
+		bgBlendMaterial = new Material(_coloredSpriteBGBlendShader);
+		spriteMaterial = new Material(_coloredSpriteShader);
 	}
 
 	private void OnDestroy()
 	{
-		Destroy(renderMaterial1);
-		Destroy(renderMaterial2);
+		Destroy(bgBlendMaterial);
+		Destroy(spriteMaterial);
 	}
 
 	/// <summary>
@@ -43,10 +43,10 @@ public class PreviewsRenderer : MonoBehaviour
 		GL.Clear(false, true, bgColor);
 
 		var firstTexture = textures.First();
-		ApplyTexture(firstTexture.BlendingTexture, Color.white, renderMaterial1, finalTextureWidth, finalTextureHeight);
+		ApplyTexture(firstTexture.BlendingTexture, Color.white, bgBlendMaterial, finalTextureWidth, finalTextureHeight);
 		foreach (var textureToBlend in textures.Skip(1))
 		{
-		    ApplyTexture(textureToBlend.BlendingTexture, Color.white, renderMaterial2, finalTextureWidth, finalTextureHeight);
+		    ApplyTexture(textureToBlend.BlendingTexture, Color.white, spriteMaterial, finalTextureWidth, finalTextureHeight);
 		}
 
 		// Must run before RenderTexture.active is reset, because ReadPixels copies from the active

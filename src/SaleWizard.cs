@@ -325,8 +325,8 @@ public class SaleWizard : MonoBehaviour
 			App.Controller.MarketController.ShowGetMorePopup(MarketController.GetMoreType.GiftCards, message);
 			return;
 		}
-		string message1 = string.Format("Do you want to spend {0} gift card\nto rush the sale of this item?", gc);
-		Popup.Show("Rush sale", message1, "No", "Yes!", null,
+		string confirmMessage = string.Format("Do you want to spend {0} gift card\nto rush the sale of this item?", gc);
+		Popup.Show("Rush sale", confirmMessage, "No", "Yes!", null,
 			RushSale);
 	}
 
