@@ -298,17 +298,17 @@ public class TextureTools : MonoBehaviour
 
         // Centering offsets: a 512 dress with a 256 decoration gives 128. A 600 decoration gives
         // -44, which is flipped to 44 below and added instead of subtracted.
-        int isOffsetX = (texturesDress[0].width  - textureDecor.width) / 2;
-        int isOffsetY = (texturesDress[0].height - textureDecor.height) / 2;
+        int offsetX = (texturesDress[0].width  - textureDecor.width) / 2;
+        int offsetY = (texturesDress[0].height - textureDecor.height) / 2;
 
         if (textureDecor.width > texturesDress[0].width)
         {
-            isOffsetX = -isOffsetX;
+            offsetX = -offsetX;
         }
 
         if (textureDecor.height > texturesDress[0].height)
         {
-            isOffsetY = -isOffsetY;
+            offsetY = -offsetY;
         }
 
         Texture2D target = TextureFactory.Create(texturesDress[0].width, texturesDress[0].height, TextureFormat.ARGB32);
@@ -322,12 +322,12 @@ public class TextureTools : MonoBehaviour
                 for (int i = texturesDress.Count - 1; i >= 0; i--)
                 {
                     // Выходим за пределы атласа
-                    if (textureDecor.width < texturesDress[0].width && (x < isOffsetX || x >= textureDecor.width + isOffsetX))
+                    if (textureDecor.width < texturesDress[0].width && (x < offsetX || x >= textureDecor.width + offsetX))
                     {
                         continue;
                     }
 
-                    if (textureDecor.height < texturesDress[0].height && (y < isOffsetY || y >= textureDecor.height + isOffsetY))
+                    if (textureDecor.height < texturesDress[0].height && (y < offsetY || y >= textureDecor.height + offsetY))
                     {
                         continue;
                     }
@@ -344,20 +344,20 @@ public class TextureTools : MonoBehaviour
 
                     if (textureDecor.width > texturesDress[0].width)
                     {
-                        posX = x + isOffsetX;
+                        posX = x + offsetX;
                     }
                     else 
                     {
-                        posX = x - isOffsetX;
+                        posX = x - offsetX;
                     }
 
                     if (textureDecor.height > texturesDress[0].height)
                     {
-                        posY = y + isOffsetY;
+                        posY = y + offsetY;
                     }
                     else 
                     {
-                        posY = y - isOffsetY;
+                        posY = y - offsetY;
                     }
 
                     Color32 colorDecor = textureDecor.GetPixel(posX, posY);

@@ -14,7 +14,7 @@ namespace Fashion
         protected Dictionary<string, ClothesMaterialCategory> _categories = new Dictionary<string, ClothesMaterialCategory>();
         protected Dictionary<string, string> _materialsFilters = new Dictionary<string, string>();
 
-        protected Dictionary<string, ClothesMaterial> _models = new Dictionary<string, ClothesMaterial>();
+        protected Dictionary<string, ClothesMaterial> _materials = new Dictionary<string, ClothesMaterial>();
 
         public ClothesMaterialsManager()
         {
@@ -102,7 +102,7 @@ namespace Fashion
                 }
 
                 // Add the material to the managers model
-                _models.Add(clothesmaterial.Name, clothesmaterial);
+                _materials.Add(clothesmaterial.Name, clothesmaterial);
             }
 
             return true;
@@ -110,9 +110,9 @@ namespace Fashion
 
         public ClothesMaterial GetMaterialByName(string name)
         {
-            if (_models.ContainsKey(name))
+            if (_materials.ContainsKey(name))
             {
-                return _models[name];
+                return _materials[name];
             }
 
             return null;
@@ -135,9 +135,9 @@ namespace Fashion
         
         public List<ClothesMaterial> GetEditableMaterials(bool onlyUnlocked = false, bool onlyActive = false)
         {
-            List<ClothesMaterial> models = new List<ClothesMaterial>();
+            List<ClothesMaterial> materials = new List<ClothesMaterial>();
 
-            foreach (KeyValuePair<string, ClothesMaterial> kvp in _models)
+            foreach (KeyValuePair<string, ClothesMaterial> kvp in _materials)
             {
                 if (onlyUnlocked && !kvp.Value.Unlocked)
                 {
@@ -149,17 +149,17 @@ namespace Fashion
                     continue;
                 }
 
-                models.Add(kvp.Value);
+                materials.Add(kvp.Value);
             }
 
-            return models;
+            return materials;
         }
 
         public List<Trait> GetAllMaterialsTraits()
         {
             List<Trait> traits = new List<Trait>();
 
-            foreach (KeyValuePair<string, ClothesMaterial> kvp in _models)
+            foreach (KeyValuePair<string, ClothesMaterial> kvp in _materials)
             {
                 foreach (Trait trait in kvp.Value.GetTraits())
                 {
@@ -180,9 +180,9 @@ namespace Fashion
         /// </summary>
         public List<ClothesMaterial> GetMaterialsByTrait(Trait traitCompare = null, bool onlyUnlocked = false)
         {
-            List<ClothesMaterial> models = new List<ClothesMaterial>();
+            List<ClothesMaterial> materials = new List<ClothesMaterial>();
 
-            foreach (KeyValuePair<string, ClothesMaterial> kvp in _models)
+            foreach (KeyValuePair<string, ClothesMaterial> kvp in _materials)
             {
                 if (traitCompare == null)
                 {
@@ -191,7 +191,7 @@ namespace Fashion
                         continue;
                     }
 
-                    models.Add(kvp.Value);
+                    materials.Add(kvp.Value);
                     continue;
                 }
 
@@ -206,11 +206,11 @@ namespace Fashion
                         continue;
                     }
 
-                    models.Add(kvp.Value);
+                    materials.Add(kvp.Value);
                 }
             }
 
-            return models;
+            return materials;
         }
 
         /// <summary>
@@ -219,10 +219,10 @@ namespace Fashion
         /// </summary>
         public List<ClothesMaterial> GetNewMaterials()
         {
-            var modelsSortedByUnlockDate = GetEditableMaterials(true);
-            modelsSortedByUnlockDate.Sort((t1, t2) => t1.UnlockedTime.CompareTo(t2.UnlockedTime));
-            if (modelsSortedByUnlockDate.Count == 0) return null;
-            var latestUnlocked = modelsSortedByUnlockDate[modelsSortedByUnlockDate.Count - 1];
+            var materialsSortedByUnlockDate = GetEditableMaterials(true);
+            materialsSortedByUnlockDate.Sort((t1, t2) => t1.UnlockedTime.CompareTo(t2.UnlockedTime));
+            if (materialsSortedByUnlockDate.Count == 0) return null;
+            var latestUnlocked = materialsSortedByUnlockDate[materialsSortedByUnlockDate.Count - 1];
             var package = latestUnlocked.Package;
             return package != null ? package.GetEditableMaterials() : null;
         }
@@ -234,21 +234,21 @@ namespace Fashion
 
         public Dictionary<string, ClothesMaterial> GetMaterials()
         {
-            return _models;
+            return _materials;
         }
 
         #region PlistSerializable
 
         public Dictionary<string, object> Serialize()
         {
-            List<object> models = new List<object>();
-            foreach (KeyValuePair<string, ClothesMaterial> kvp in _models)
+            List<object> materials = new List<object>();
+            foreach (KeyValuePair<string, ClothesMaterial> kvp in _materials)
             {
-                models.Add(kvp.Value.Serialize());
+                materials.Add(kvp.Value.Serialize());
             }
 
             Dictionary<string, object> data = new Dictionary<string, object>();
-            data.Add("Materials", models);
+            data.Add("Materials", materials);
 
             return data;
         }
@@ -262,8 +262,8 @@ namespace Fashion
 
             // Entries whose name matches no loaded fabric are ignored, so fabrics must be loaded
             // from the plist before this runs.
-            List<object> _models = (List<object>)data["Materials"];
-            foreach (Dictionary<string, object> model in _models)
+            List<object> materialsData = (List<object>)data["Materials"];
+            foreach (Dictionary<string, object> model in materialsData)
             {
                 ClothesMaterial obj = GetMaterialByName((string)model["Name"]);
                 if (obj != null)
