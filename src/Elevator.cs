@@ -54,37 +54,37 @@ public class Elevator : MonoBehaviour
 		// screen and the left half straddling the left edge.
 		_floorIsLoaded = false;
 		_width = MainCamera.Instance.ScreenRect.width;
-		links[5].GetComponent<exSprite>().width = _width/2;
-		links[4].GetComponent<exSprite>().width = _width/2;
-		links[3].GetComponent<exSprite>().width = _width;
-		links[6].GetComponent<exSprite>().width = _width;
-		links[6].SetActive(false);
-		links[7].transform.localPosition = new Vector3(_width,links[7].transform.localPosition.y,
-			links[7].transform.localPosition.z);
-		links[7].SetActive(false);
-		links[3].transform.position = new Vector3(gameObject.transform.position.x - _width,
-			links[3].transform.position.y, links[3].transform.position.z);
-		links[6].transform.position = new Vector3(gameObject.transform.position.x,
-			links[6].transform.position.y, links[6].transform.position.z);
-		links[5].transform.position = new Vector3(_width + gameObject.transform.position.x,
-			links[5].transform.position.y, links[5].transform.position.z);
-		links[4].transform.position = new Vector3(-_width/2 + gameObject.transform.position.x,
-			links[4].transform.position.y, links[4].transform.position.z);
+		links[(int)ElevatorChild.LoadingR].GetComponent<exSprite>().width = _width/2;
+		links[(int)ElevatorChild.LoadingL].GetComponent<exSprite>().width = _width/2;
+		links[(int)ElevatorChild.ElevatorBars].GetComponent<exSprite>().width = _width;
+		links[(int)ElevatorChild.FloorForSale].GetComponent<exSprite>().width = _width;
+		links[(int)ElevatorChild.FloorForSale].SetActive(false);
+		links[(int)ElevatorChild.GreyScreen].transform.localPosition = new Vector3(_width,links[(int)ElevatorChild.GreyScreen].transform.localPosition.y,
+			links[(int)ElevatorChild.GreyScreen].transform.localPosition.z);
+		links[(int)ElevatorChild.GreyScreen].SetActive(false);
+		links[(int)ElevatorChild.ElevatorBars].transform.position = new Vector3(gameObject.transform.position.x - _width,
+			links[(int)ElevatorChild.ElevatorBars].transform.position.y, links[(int)ElevatorChild.ElevatorBars].transform.position.z);
+		links[(int)ElevatorChild.FloorForSale].transform.position = new Vector3(gameObject.transform.position.x,
+			links[(int)ElevatorChild.FloorForSale].transform.position.y, links[(int)ElevatorChild.FloorForSale].transform.position.z);
+		links[(int)ElevatorChild.LoadingR].transform.position = new Vector3(_width + gameObject.transform.position.x,
+			links[(int)ElevatorChild.LoadingR].transform.position.y, links[(int)ElevatorChild.LoadingR].transform.position.z);
+		links[(int)ElevatorChild.LoadingL].transform.position = new Vector3(-_width/2 + gameObject.transform.position.x,
+			links[(int)ElevatorChild.LoadingL].transform.position.y, links[(int)ElevatorChild.LoadingL].transform.position.z);
 	}
 
 	public void Animation(CurrentAnimation animation)
 	{
 		_currentAnimation = animation;
-		links[3].SetActive(true);
-		links[5].SetActive(true);
-		links[4].SetActive(true);
+		links[(int)ElevatorChild.ElevatorBars].SetActive(true);
+		links[(int)ElevatorChild.LoadingR].SetActive(true);
+		links[(int)ElevatorChild.LoadingL].SetActive(true);
 	}
 
 	public void DeactivateAnimObjects()
 	{
-		links[3].SetActive(false);
-		links[5].SetActive(false);
-		links[4].SetActive(false);
+		links[(int)ElevatorChild.ElevatorBars].SetActive(false);
+		links[(int)ElevatorChild.LoadingR].SetActive(false);
+		links[(int)ElevatorChild.LoadingL].SetActive(false);
 	}
 
 	public void LoadFloor()
@@ -92,7 +92,7 @@ public class Elevator : MonoBehaviour
 		// Decides from the new floor's Purchased flag whether to show the for-sale overlay.
 		// Purchased floors raise FloorPurchased, which re-enables the racks.
 		SetCurrentFloorLocked(!AppModel.Instance.Boutique.boutiqueFloors[_boutique.currentFloorNumber].Purchased);
-		links[6].GetComponent<exSprite>().width = _width;
+		links[(int)ElevatorChild.FloorForSale].GetComponent<exSprite>().width = _width;
 		UpdateFloorLabel(_boutique.currentFloorNumber);
 		// Subscribers are invoked without a null check, so this fails if nothing has subscribed.
 		// BoutiqueScreen subscribes in Start.
@@ -115,9 +115,9 @@ public class Elevator : MonoBehaviour
 
 				if (!_curtain)
 				{
-					links[3].transform.position = new Vector3(Mathf.Lerp(links[3].transform.position.x,
-						20, _timer * animTime), links[3].transform.position.y,
-						links[3].transform.position.z);
+					links[(int)ElevatorChild.ElevatorBars].transform.position = new Vector3(Mathf.Lerp(links[(int)ElevatorChild.ElevatorBars].transform.position.x,
+						20, _timer * animTime), links[(int)ElevatorChild.ElevatorBars].transform.position.y,
+						links[(int)ElevatorChild.ElevatorBars].transform.position.z);
 					// After 0.3 s the bars stage ends and the timer restarts for the halves.
 					if (_timer > 0.3f)
 					{
@@ -127,15 +127,15 @@ public class Elevator : MonoBehaviour
 				}
 				else
 				{
-					links[5].transform.position = new Vector3(Mathf.Lerp(_width,
+					links[(int)ElevatorChild.LoadingR].transform.position = new Vector3(Mathf.Lerp(_width,
 						_x + _width/2, _timer * animTime),
-						links[5].transform.position.y, links[5].transform.position.z);
-					links[4].transform.position = new Vector3(Mathf.Lerp(_x,
+						links[(int)ElevatorChild.LoadingR].transform.position.y, links[(int)ElevatorChild.LoadingR].transform.position.z);
+					links[(int)ElevatorChild.LoadingL].transform.position = new Vector3(Mathf.Lerp(_x,
 						_x + _width/2, _timer * animTime),
-						links[4].transform.position.y, links[4].transform.position.z);
+						links[(int)ElevatorChild.LoadingL].transform.position.y, links[(int)ElevatorChild.LoadingL].transform.position.z);
 					// The floor loads only once the halves meet (positions rounded to whole units)
 					// and more than 1 s has passed in this stage.
-					if (Mathf.RoundToInt(links[4].transform.position.x) == Mathf.RoundToInt(_x + _width/2))
+					if (Mathf.RoundToInt(links[(int)ElevatorChild.LoadingL].transform.position.x) == Mathf.RoundToInt(_x + _width/2))
 					{
 						if (_timer > 1)
 							_floorIsLoaded = true;
@@ -155,15 +155,15 @@ public class Elevator : MonoBehaviour
 				_timer += Time.deltaTime;
 				if (_curtain)
 				{
-					links[5].transform.position = new Vector3(Mathf.Lerp(_x + _width/2, _width + _x,
-						_timer * animTime), links[5].transform.position.y,
-						links[5].transform.position.z);
-					links[4].transform.position = new Vector3(Mathf.Lerp(_x + _width/2, _x,
-						_timer * animTime), links[4].transform.position.y,
-						links[4].transform.position.z);
+					links[(int)ElevatorChild.LoadingR].transform.position = new Vector3(Mathf.Lerp(_x + _width/2, _width + _x,
+						_timer * animTime), links[(int)ElevatorChild.LoadingR].transform.position.y,
+						links[(int)ElevatorChild.LoadingR].transform.position.z);
+					links[(int)ElevatorChild.LoadingL].transform.position = new Vector3(Mathf.Lerp(_x + _width/2, _x,
+						_timer * animTime), links[(int)ElevatorChild.LoadingL].transform.position.y,
+						links[(int)ElevatorChild.LoadingL].transform.position.z);
 					// The small tolerance lets the halves count as open even if the Lerp never
 					// reaches the edge exactly.
-					if (links[4].transform.position.x <= _x + 0.005f)
+					if (links[(int)ElevatorChild.LoadingL].transform.position.x <= _x + 0.005f)
 					{
 						_curtain = false;
 						_timer = 0;
@@ -171,11 +171,11 @@ public class Elevator : MonoBehaviour
 				}
 				else
 				{
-					links[3].transform.position = new Vector3(Mathf.Lerp(_x, -_width - 100, _timer * animTime),
-						links[3].transform.position.y, links[3].transform.position.z);
+					links[(int)ElevatorChild.ElevatorBars].transform.position = new Vector3(Mathf.Lerp(_x, -_width - 100, _timer * animTime),
+						links[(int)ElevatorChild.ElevatorBars].transform.position.y, links[(int)ElevatorChild.ElevatorBars].transform.position.z);
 					// Lerp's t reaches 1 after 0.5 s at animTime 2; the small tolerance lets the bars
 					// count as out even if rounding keeps the Lerp off the target.
-					if (links[3].transform.position.x <= -_width - 100 + 0.005f)
+					if (links[(int)ElevatorChild.ElevatorBars].transform.position.x <= -_width - 100 + 0.005f)
 					{
 						_currentAnimation = CurrentAnimation.None;
 						_timer = 0;
@@ -195,20 +195,20 @@ public class Elevator : MonoBehaviour
 
 	void UpdateFloorLabel(int floorNumber)
 	{
-		links[2].GetComponent<exSpriteFont>().text = (floorNumber + 1).ToString();
+		links[(int)ElevatorChild.FloorText].GetComponent<exSpriteFont>().text = (floorNumber + 1).ToString();
 	}
 
 	void SetButtonsLocked(bool locked)
 	{
 		// Arrow colliders are both toggled together, which blocks floor changes while an animation
 		// runs.
-		links[0].collider.enabled = links[1].collider.enabled = !locked;
+		links[(int)ElevatorChild.ArrowUP].collider.enabled = links[(int)ElevatorChild.ArrowDown].collider.enabled = !locked;
 	}
 
 	void SetCurrentFloorLocked(bool locked)
 	{
-		links[6].SetActive(locked);
-		links[7].SetActive(locked);
+		links[(int)ElevatorChild.FloorForSale].SetActive(locked);
+		links[(int)ElevatorChild.GreyScreen].SetActive(locked);
 		if (!locked && FloorPurchased != null)
 		{
 			FloorPurchased();
