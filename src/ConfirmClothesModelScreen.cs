@@ -129,7 +129,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 				ShowPrice(_clothesModel);
 				ShowClothesItemDialog();
 				
-				setHint(3);
+				setHint((int)HintManager.HintType.Design);
 				break;
 		}
 		

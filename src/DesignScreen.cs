@@ -107,7 +107,7 @@ public class DesignScreen : GenericScreen
         
         this.ScreenID = "DesignScreen"; 
         setScreenName(ScreenNames.DESIGN_SCREEN);
-        setHint(3);
+        setHint((int)HintManager.HintType.Design);
         ShowNextButton();
         
         _firstLaunch = true;

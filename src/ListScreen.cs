@@ -363,7 +363,7 @@ public class ListScreen : GenericScreen
                 break;
             case ListScreenType.Design_CatalogueForCreation:
                 setScreenName("Catalogue");
-                setHint(3);
+                setHint((int)HintManager.HintType.Design);
 
                 _backgroundSprite.SetSprite("list_background_design");
                 break;
@@ -471,7 +471,7 @@ public class ListScreen : GenericScreen
         {
             // The path depends on the grid child being named "Grid" and on the CATEGORY_PREFIX
             // naming from InitCategories.
-            var obj = _categoriesDraggableList.transform.Find("Grid/ListCategoryItem_" + i + "/selector").gameObject;
+            var obj = _categoriesDraggableList.transform.Find("Grid/" + CATEGORY_PREFIX + i + "/selector").gameObject;
             if (i == _currentCategoryIndex)
             {
                 obj.SetActive(show);
