@@ -124,7 +124,7 @@ public class BoutiqueScreen : MainGenericScreen
 		// Alpha follows the slide menu position measured in item widths. With a width of 100 and
 		// the menu at x = -400, alpha is 1; at x = -300 it is 0, so the screen fades out over one
 		// item width.
-		float alpha = 1 - (((float)GlobalVars.itemWidthWithGap * 4f) + sliderMenu.position.x) / GlobalVars.itemWidthWithGap;
+		float alpha = 1 - ((GlobalVars.itemWidthWithGap * 4f) + sliderMenu.position.x) / GlobalVars.itemWidthWithGap;
 		// Skips the child alpha walk on frames where the value has not changed.
 		if (Mathf.Approximately(_prevAlpha, alpha))
 			return;

@@ -83,7 +83,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			case ConfirmClothesScreenType.ClientRequest:
 				
 				_confirmButton1.label = "Confirm";
-				_confirmButton1.onClick += new System.Action<Button>(OnConfirmCreateDesignButton);
+				_confirmButton1.onClick += OnConfirmCreateDesignButton;
 				_confirmButton1.ShowAndEnable();
 				
 				_clothesModel = App.Controller.DesignWizard.GetCurrentClothesModel();
@@ -94,7 +94,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			case ConfirmClothesScreenType.Portfolio:
 				
 				_confirmButton1.label = "Delete";
-				_confirmButton1.onClick += new System.Action<Button>(OnDeleteButton);
+				_confirmButton1.onClick += OnDeleteButton;
 				_confirmButton1.ShowAndEnable();
 				
 				PortfolioManager portfolioManager = AppModel.Instance.PortfolioManager;
@@ -105,7 +105,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 				break;
 			case ConfirmClothesScreenType.Archive:
 				_confirmButton1.label = "Restore";
-				_confirmButton1.onClick += new System.Action<Button>(OnRestore);
+				_confirmButton1.onClick += OnRestore;
 				_confirmButton1.ShowAndEnable();
 				ArchiveManager archiveManager = AppModel.Instance.ArhiveManager;
 				_designedClothesItem = archiveManager.GetCurrentItem();
@@ -122,7 +122,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			default:
 				
 				_confirmButton1.label = "Select";
-				_confirmButton1.onClick += new System.Action<Button>(OnConfirmCreateDesignButton);
+				_confirmButton1.onClick += OnConfirmCreateDesignButton;
 				_confirmButton1.ShowAndEnable();
 				
 				_clothesModel = App.Controller.DesignWizard.GetCurrentClothesModel();

@@ -318,8 +318,7 @@ public class DesignScreen : GenericScreen
     private bool IsColorButtonPermitted()
     {
         IDesignWizard dw = App.Controller.DesignWizard;
-        bool ret = dw.IsCurrentLayerContainNonFixedMaterials();
-        return ret;
+        return dw.IsCurrentLayerContainNonFixedMaterials();
     }
 
     private void ShowColorCancelApplyButtons(bool visible = true)

@@ -84,8 +84,7 @@ public class ProductionLevelsListScreen : GenericScreen
         {
             d = 3600;
         }
-        int value = (int) Mathf.FloorToInt(seconds/d);
-        return value;
+        return Mathf.FloorToInt(seconds/d);
     }
 
     /// <summary>

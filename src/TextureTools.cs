@@ -45,7 +45,7 @@ public class TextureTools : MonoBehaviour
                     colorToSet.r = (byte)(colorDress.r * colorMosaic.r / 255);
                     colorToSet.g = (byte)(colorDress.g * colorMosaic.g / 255);
                     colorToSet.b = (byte)(colorDress.b * colorMosaic.b / 255);
-                    colorToSet.a = (byte)(colorDress.a);
+                    colorToSet.a = colorDress.a;
                 }
                 texture.SetPixel(x, y, colorToSet);
             }
@@ -374,7 +374,7 @@ public class TextureTools : MonoBehaviour
                         colorToSet.r = (byte)(colorDress.r * colorDecor.r / 255);
                         colorToSet.g = (byte)(colorDress.g * colorDecor.g / 255);
                         colorToSet.b = (byte)(colorDress.b * colorDecor.b / 255);
-                        colorToSet.a = (byte)(colorDress.a);
+                        colorToSet.a = colorDress.a;
                     } else {
                         colorToSet = colorDecor;
                     }

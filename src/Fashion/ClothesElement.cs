@@ -114,7 +114,7 @@ namespace Fashion
         public bool IsPriced()
         {
             // True for any cost of 1 or more; zero or negative counts as free.
-            return (((float)PurchaseCost) > 0.005f);
+            return PurchaseCost > 0.005f;
         }
         #endregion
     }
