@@ -83,7 +83,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			case ConfirmClothesScreenType.ClientRequest:
 				
 				_confirmButton1.label = "Confirm";
-				_confirmButton1.onClick += new System.Action<Button>(OnConfirmCreateDesignButton);
+				_confirmButton1.onClick += OnConfirmCreateDesignButton;
 				_confirmButton1.ShowAndEnable();
 				
 				_clothesModel = App.Controller.DesignWizard.GetCurrentClothesModel();
@@ -94,7 +94,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			case ConfirmClothesScreenType.Portfolio:
 				
 				_confirmButton1.label = "Delete";
-				_confirmButton1.onClick += new System.Action<Button>(OnDeleteButton);
+				_confirmButton1.onClick += OnDeleteButton;
 				_confirmButton1.ShowAndEnable();
 				
 				PortfolioManager portfolioManager = AppModel.Instance.PortfolioManager;
@@ -105,7 +105,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 				break;
 			case ConfirmClothesScreenType.Archive:
 				_confirmButton1.label = "Restore";
-				_confirmButton1.onClick += new System.Action<Button>(OnRestore);
+				_confirmButton1.onClick += OnRestore;
 				_confirmButton1.ShowAndEnable();
 				ArchiveManager archiveManager = AppModel.Instance.ArhiveManager;
 				_designedClothesItem = archiveManager.GetCurrentItem();
@@ -122,14 +122,14 @@ public class ConfirmClothesModelScreen : GenericScreen {
 			default:
 				
 				_confirmButton1.label = "Select";
-				_confirmButton1.onClick += new System.Action<Button>(OnConfirmCreateDesignButton);
+				_confirmButton1.onClick += OnConfirmCreateDesignButton;
 				_confirmButton1.ShowAndEnable();
 				
 				_clothesModel = App.Controller.DesignWizard.GetCurrentClothesModel();
 				ShowPrice(_clothesModel);
 				ShowClothesItemDialog();
 				
-				setHint(3);
+				setHint((int)HintManager.HintType.Design);
 				break;
 		}
 		
@@ -169,7 +169,7 @@ public class ConfirmClothesModelScreen : GenericScreen {
 	/// </summary>
 	private void SetTraitsText(Trait[] traits)
 	{
-		string lala = string.Empty;
+		string traitsText = string.Empty;
 		int charCount = 0;
 
 		// Stops before the last trait so it is added without a trailing comma; an empty array
@@ -180,10 +180,10 @@ public class ConfirmClothesModelScreen : GenericScreen {
 
 			if(charCount + currentTrait.Name.Length + 2 > 22)
 			{
-				lala += "\n";
+				traitsText += "\n";
 				charCount = 0;
 			}
-			lala += currentTrait.Name + ", ";
+			traitsText += currentTrait.Name + ", ";
 			charCount += currentTrait.Name.Length + 2;
 		}
 		
@@ -193,13 +193,13 @@ public class ConfirmClothesModelScreen : GenericScreen {
 		// otherwise just fit.
 		if(charCount + lastTrait.Name.Length + 2 > 22)
 		{
-			lala += "\n";
+			traitsText += "\n";
 			charCount = 0;
 		}
 		
-		lala += lastTrait.Name;
+		traitsText += lastTrait.Name;
 		
-		confirmScreenModelTraits.GetComponent<exSpriteFont>().text = lala;
+		confirmScreenModelTraits.GetComponent<exSpriteFont>().text = traitsText;
 	}
 	
 	void ShowClothesPreview(Texture2D previewTexture) {

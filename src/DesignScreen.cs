@@ -107,7 +107,7 @@ public class DesignScreen : GenericScreen
         
         this.ScreenID = "DesignScreen"; 
         setScreenName(ScreenNames.DESIGN_SCREEN);
-        setHint(3);
+        setHint((int)HintManager.HintType.Design);
         ShowNextButton();
         
         _firstLaunch = true;
@@ -318,8 +318,7 @@ public class DesignScreen : GenericScreen
     private bool IsColorButtonPermitted()
     {
         IDesignWizard dw = App.Controller.DesignWizard;
-        bool ret = dw.IsCurrentLayerContainNonFixedMaterials();
-        return ret;
+        return dw.IsCurrentLayerContainNonFixedMaterials();
     }
 
     private void ShowColorCancelApplyButtons(bool visible = true)
