@@ -68,7 +68,7 @@ public class ScratchReward
         };
     }
 
-    public static ScratchReward GrandPrizeGrandPrizeGiftCards(int amount)
+    public static ScratchReward GrandPrizeGiftCards(int amount)
     {
         return new ScratchReward(ScratchRewardType.GrandPrizeGiftCards)
         {
@@ -92,22 +92,22 @@ public class ScratchReward
     {
         GameBalance balance = AppModel.Instance.GameBalance;
 
-        int bargeCashProb = balance.GrandPrizeCashChance;
-        int bigGiftCardProb = bargeCashProb + balance.GrandPrizeGiftCardChance;
+        int bigCashProb = balance.GrandPrizeCashChance;
+        int bigGiftCardProb = bigCashProb + balance.GrandPrizeGiftCardChance;
         int designProb = bigGiftCardProb + balance.GrandPrizeDesignChance;
 
         System.Random random = new System.Random(seed);
         // The upper bound of Next is exclusive, so every unit of the weights can be rolled.
         int rand = random.Next(0, designProb);
 
-        if (rand < bargeCashProb)
+        if (rand < bigCashProb)
         {
             return GrandPrizeCash(balance.GrandPrizeCashAmount);
         }
 
         if (rand < bigGiftCardProb)
         {
-            return GrandPrizeGrandPrizeGiftCards(balance.GrandPrizeGiftCardAmount);
+            return GrandPrizeGiftCards(balance.GrandPrizeGiftCardAmount);
         }
 
         if (rand < designProb)
