@@ -70,7 +70,7 @@ public class AdsController
 
 	public void StockRack()
 	{
-		if (CheckActionCheck(CHARTBOOST_STOCK_RACK_CHANCE))
+		if (CheckChance(CHARTBOOST_STOCK_RACK_CHANCE))
 		{
 			ShowChartboostADS(CHARTBOOST_STOCK_RACK);
 		}
@@ -94,13 +94,13 @@ public class AdsController
 
 	public void DesignComplete()
 	{
-		if (CheckActionCheck(CHARTBOOST_DESIGN_COMPLETE_CHANCE))
+		if (CheckChance(CHARTBOOST_DESIGN_COMPLETE_CHANCE))
 		{
 			ShowChartboostADS(CHARTBOOST_DESIGN_COMPLETE);
 		}
 	}
 
-	private bool CheckActionCheck(float chance)
+	private bool CheckChance(float chance)
 	{
 		if (UnityEngine.Random.value <= chance)
 		{

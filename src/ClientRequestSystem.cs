@@ -196,7 +196,7 @@ public class ClientRequestSystem
 
 	public void UserDone()
 	{
-		var failed = false;
+		var designSubmitted = false;
 
 		var designWizard = App.Controller.DesignWizard;
 		var clientRequest = designWizard.GetCurrentClientRequest();
@@ -204,7 +204,7 @@ public class ClientRequestSystem
 		// Check if user actually has chosen a design. If he hasn't tell the client that the user failed him.
 		if (clientRequest.GetCurrentDesign() != null)
 		{
-			failed = true; // User has actually submitted a design.
+			designSubmitted = true; // User has actually submitted a design.
 			var client = clientRequest.RequestingClient;
 			if (client != null)
 			{
@@ -259,7 +259,7 @@ public class ClientRequestSystem
 		}
 
 		// Completed is true only when a design was submitted, whatever the taste result.
-		clientRequest.Completed = failed;
+		clientRequest.Completed = designSubmitted;
 		if (onClientRequestCompleted != null)
 			onClientRequestCompleted(clientRequest);
 

@@ -135,7 +135,7 @@ public class RequestResolutionScreen : GenericScreen
     {
         _request = request;
         var tempList = new List<Trait>();
-        var checkCount = new List<string>();
+        var goalNames = new List<string>();
 
         // Commission requests list the named design as their only goal; other requests list
         // primary then non-primary traits.
@@ -151,7 +151,7 @@ public class RequestResolutionScreen : GenericScreen
             {
                 _viewThisPackButton.Hide();
             }
-            checkCount.Add(commission.SpecificDesign.Name);
+            goalNames.Add(commission.SpecificDesign.Name);
         }
         else
         {
@@ -162,12 +162,12 @@ public class RequestResolutionScreen : GenericScreen
             tempList.AddRange(d_nonPrimaryTraits);
             foreach (var trait in tempList)
             {
-                checkCount.Add(trait.Name);
+                goalNames.Add(trait.Name);
             }
         }
 
         var i = 0;
-        foreach (var goal in checkCount)
+        foreach (var goal in goalNames)
         {
             CreateGoalCheckBox(_checkboxGroup, i, goal);
             i++;
@@ -184,12 +184,12 @@ public class RequestResolutionScreen : GenericScreen
             SetWithHiddenTastes(true);
 
             var list = new List<string>();
-            foreach (var twreq in tastesMatched)
+            foreach (var taste in tastesMatched)
             {
-                twreq.Revealed = true;
+                taste.Revealed = true;
                 var cm = AppModel.Instance.ClientsManager;
-                cm.ClientTasteRevealed(request.RequestingClient, twreq);
-                list.Add(twreq.TasteTrait.Name);
+                cm.ClientTasteRevealed(request.RequestingClient, taste);
+                list.Add(taste.TasteTrait.Name);
             }
 
             i = 0;
