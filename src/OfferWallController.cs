@@ -48,7 +48,7 @@ public class OfferWallController : MonoBehaviour
         // Request SponsorPay coins on resume
         PlayerProgress playerProgress = AppModel.Instance.PlayerProgress;
         string userID = playerProgress.GetOrGenerateUserID();
-        SponsorPayPluginMonoBehaviour.PluginInstance.RequestNewCoins("YOUR_SPONSORPAY_APP_ID", userID, "YOUR_SPONSORPAY_SECURITY_TOKEN");
+        SponsorPayPluginMonoBehaviour.PluginInstance.RequestNewCoins(MarketingSettings.SponsorPayAppId, userID, MarketingSettings.SponsorPaySecurityToken);
         
         print ("app resume");
       }
@@ -84,7 +84,7 @@ public class OfferWallController : MonoBehaviour
           {
             PlayerProgress playerProgress = AppModel.Instance.PlayerProgress;
             string userID = playerProgress.GetOrGenerateUserID();
-            SponsorPayPluginMonoBehaviour.PluginInstance.LaunchOfferWall("YOUR_SPONSORPAY_APP_ID", userID);
+            SponsorPayPluginMonoBehaviour.PluginInstance.LaunchOfferWall(MarketingSettings.SponsorPayAppId, userID);
             break;
           }
                 
@@ -107,9 +107,9 @@ public class OfferWallController : MonoBehaviour
   {
     App.Controller.W3iController.ActionTaken(272);
     
-    App.Controller.TapjoyController.ActionComplete("YOUR_TAPJOY_ACTION_ID");
+    App.Controller.TapjoyController.ActionComplete(MarketingSettings.TapJoyApp_Action_CompleteTutorial);
     
-    SponsorPayServerTwoServerActionTracking("YOUR_SPONSORPAY_ACTIONS_APP_ID", "COMPLETETUTORIAL_1");
+    SponsorPayServerTwoServerActionTracking("YOUR_SPONSORPAY_ACTIONS_APP_ID", MarketingSettings.SponsorPayCampaignActionID);
   }
   
   void SponsorPayServerTwoServerActionTracking(string appID, string actionID)
@@ -121,7 +121,7 @@ public class OfferWallController : MonoBehaviour
       return;
     }
     
-    string actionRequest = "http://service.sponsorpay.com/actions/v2?appid=" + appID
+    string actionRequest = MarketingSettings.SponsorPayServerTwoServer + "?appid=" + appID
     + "&action_id=" + actionID + "&answer_received=0" +
     "&device_id=" + WWW.EscapeURL(AndroidTelephonyManager.GetIMEIorMEID()) +
     "&android_id=" + WWW.EscapeURL(AndroidSecureManager.GetAndroidID()) +

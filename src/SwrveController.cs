@@ -52,8 +52,8 @@ public class SwrveController
         {
             Debug.LogError("Error Swrve path is clean " + SwrvePath);
         }
-        _swrveComponent.gameId = 0;
-        _swrveComponent.apiKey = "YOUR_SWRVE_API_KEY";
+        _swrveComponent.gameId = MarketingSettings.SwrveGameId;
+        _swrveComponent.apiKey = MarketingSettings.SwrveApiKey;
         if (Debug.isDebugBuild)
         {
             _swrveComponent.eventsServer = "https://debug.api.swrve.com";

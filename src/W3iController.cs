@@ -26,8 +26,8 @@ public class W3iController
 		
 		int publisherId = 0;
 		string userId = string.Empty;
-		string appName = "Fashion Star Boutique";
-		string bundleId = "com.example.fsb";
+		string appName = MarketingSettings.W3iAppName;
+		string bundleId = MarketingSettings.W3iAppPackageName;
 		
 		W3iCore_Android.initialization(publisherId, appName, bundleId, userId, Logging);
 		W3iCore_Android.redeemCurrency();
