@@ -140,20 +140,20 @@ public class ScratchToWinController : MonoBehaviour
 	{
 		var playerProgress = AppModel.Instance.PlayerProgress;
 		// A retry costs one gift card; without it the player is sent to the market.
-		if (playerProgress.GiftCards >= 1)
+		if (playerProgress.GiftCards >= GameBalance.GiftCardsToScratchAgain)
 		{
 			Popup.Show("Try again?",
-			           string.Format("Do you want to spend {0} Gift Cards to try one more scratch?", 1),
+			           string.Format("Do you want to spend {0} Gift Cards to try one more scratch?", GameBalance.GiftCardsToScratchAgain),
 			           "No", "Yes",
 			           null,
 			           () =>
 				           {
-					           playerProgress.SpendGiftCards(1);
+					           playerProgress.SpendGiftCards(GameBalance.GiftCardsToScratchAgain);
 					           OneMoreScratch();
 				           });
 		}
 		else
-			App.Controller.MarketController.ShowGetMorePopup(MarketController.GetMoreType.GiftCards, string.Format("You need {0} Gift Cards to do this.", 1));
+			App.Controller.MarketController.ShowGetMorePopup(MarketController.GetMoreType.GiftCards, string.Format("You need {0} Gift Cards to do this.", GameBalance.GiftCardsToScratchAgain));
 	}
 
 	private void OneMoreScratch()
