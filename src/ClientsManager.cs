@@ -167,7 +167,6 @@ public class ClientsManager : IPlistSerializable
 		
 		List<Client> sameNamesClients = new List<Client>();
 		Dictionary<Client, int> sortedPairs = new Dictionary<Client, int>();
-		int k = 0;
 		foreach(string n in names)
 		{
 			sameNamesClients.Clear();
@@ -202,7 +201,6 @@ public class ClientsManager : IPlistSerializable
 				sortedPairs.Add(curClient, lowestForClient);
 			else
 				sortedPairs.Add( sameNamesClients.Find(client => client.LevelUnlocked == lowestForClient), lowestForClient);
-			k++;
 		}
 		
 		

@@ -255,8 +255,7 @@ public class DialogueManager
         {
             string tName = trait.Name;
             // Throws if the phrase file has no entry for the primary trait's name.
-            string result = _designPhrases[tName];
-            return result;
+            return _designPhrases[tName];
         }
         return string.Empty;
     }
@@ -538,8 +537,7 @@ public class DialogueManager
         // Uses only the model's primary trait, so materials and decorations never show up in
         // thanks.
         string phr1 = GetBasicDesignPhrase(design.Model.GetModelTraits());
-        string rs = retStr + " " + phr1 + "!";
-        return rs;
+        return retStr + " " + phr1 + "!";
     }
 
     public string CreateThanks(Client client, Trait trait)
@@ -548,13 +546,11 @@ public class DialogueManager
         // Dialogue is not null-checked here, so this needs a client that has a dialogue file.
         if (dialogue._tasteThanks != null && dialogue._tasteThanks.ContainsKey(trait.Name))
         {
-            string randomTasteThankPhrase = dialogue._tasteThanks[trait.Name];
-            return randomTasteThankPhrase;
+            return dialogue._tasteThanks[trait.Name];
         }
         else
         {
-            string generalThankForTasteGloss = "I love " + trait.Name.ToLower() + "!";
-            return generalThankForTasteGloss;
+            return "I love " + trait.Name.ToLower() + "!";
         }
     }
 

@@ -95,7 +95,7 @@ public class W3iController
 			Debug.Log( "Added currency = " + balance.currencyId + " amount = " + balance.amount);
 			int giftCardsCount = Convert.ToInt32(balance.amount);
 			PlayerProgress playerProgress = AppModel.Instance.PlayerProgress;
-			playerProgress.AddGiftCards(Convert.ToInt32(giftCardsCount));
+			playerProgress.AddGiftCards(giftCardsCount);
 			playerProgress.AddW3iCredits(giftCardsCount);
 		}				
 	}
